@@ -1,0 +1,256 @@
+using System;
+using System.Collections.Concurrent;
+using AlveTo.Connector;
+using AlveTo.Connector.Features;
+using AlveTo.Connector.Models;
+using AlveTo.Connector.Models.Enums;
+using AlveTo.Connector.Models.Packets;
+using AlveTo.Connector.Services.Interfaces;
+using AlveTo.Gui.Models.Settings.CustomSlots;
+using CustomSlotDataVariableResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver;
+using ConditionResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionResolver;
+using WebVariableResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.WebVariableResolver;
+using ConditionVariableResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionVariableResolver;
+
+namespace AlveTo.Gui.Services
+{
+    public class CustomSlotsService
+    {
+        public CysalixSlotsInit GetSlotsPreset(CysalixSlotsInit serverSlotsInit, CustomSlotData customSlotData, ISlotVariablesResolver parentVariablesResolver)
+        {
+            foreach (var preset in App.Current.SettingsService.CustomSlotsDataConfigurationModel.Presets)
+            {
+                if (!preset.IsEnabled)
+                    continue;
+
+                bool validConditions = true;
+                foreach (var CustomSlotsSimpleConditionModel in preset.Conditions)
+                {
+                    var conditionVariableResolver = new ConditionResolver.SimpleConditionOperation();
+                    {
+                        conditionVariableResolver.Operation = CustomSlotsSimpleConditionModel.Operation;
+                        conditionVariableResolver.Value = CustomSlotsSimpleConditionModel.Value;
+                        conditionVariableResolver.VariableName = CustomSlotsSimpleConditionModel.VariableName;
+                    };
+                    if (!conditionVariableResolver.Elevation(0, parentVariablesResolver))
+                    { validConditions = false; break; }
+                }
+                if (validConditions)
+                {
+                    if (!preset.IsServerPriority || serverSlotsInit.TemplateHolder.Race == null && serverSlotsInit.TemplateHolder.Handicap == null && serverSlotsInit.TemplateHolder.PlayerName == null && serverSlotsInit.TemplateHolder.LoadCounter == null && serverSlotsInit.TemplateHolder.Team == null)
+                    {
+                        var resolvers = new ISlotVariablesResolver[preset.VariableSources.Count];
+
+                        for (int i = 0; i < preset.VariableSources.Count; ++i)
+                        {
+                            if (preset.VariableSources[i] is WebVariableSourceModel web)
+                            {
+                                resolvers[i] = new WebVariableResolver(customSlotData, parentVariablesResolver, App.Current.ConnectorService.Connector)
+                                {
+                                    Prefix = web.Prefix,
+                                    SourceUrl = web.Url
+                                };
+                            }
+                            else if (preset.VariableSources[i] is ConditionVariableSourceModel condition)
+                            {
+                                ConditionVariableResolver conditionVariableResolver = new ConditionVariableResolver(customSlotData, parentVariablesResolver)
+                                {
+                                    Prefix = condition.Prefix,
+                                    Variables = new ConcurrentDictionary<string, ConditionResolver.ICondition>(),
+                                };
+                                resolvers[i] = conditionVariableResolver;
+
+                                foreach (var conditionKeyValuePair in condition.Variables)
+                                {
+                                    if (conditionKeyValuePair.Value is EnumConditionModel enumConditionModel)
+                                    {
+                                        ConditionResolver.EnumCondition enumCondition = new ConditionResolver.EnumCondition
+                                        {
+                                            DefaultValue = enumConditionModel.DefaultValue
+                                        };
+                                        conditionVariableResolver.Variables[conditionKeyValuePair.Key] = enumCondition;
+                                        enumConditionModel.Values.ForEach(value =>
+                                            enumCondition.AddOperation(
+                                                new ConditionResolver.SimpleConditionOperation()
+                                                {
+                                                    Operation = value.Item1.Operation,
+                                                    Value = value.Item1.Value,
+                                                    VariableName = value.Item1.VariableName
+                                                },
+                                                value.Item2)
+                                        );
+                                    }
+                                }
+                            }
+                        }
+
+                        return new CysalixSlotsInit(customSlotData, parentVariablesResolver)
+                        {
+                            TemplateHolder = new TemplateHolder
+                            {
+                                Handicap = preset.SlotsTemplate.Handicap,
+                                LoadCounter = preset.SlotsTemplate.DownloadCounter,
+                                PlayerName = preset.SlotsTemplate.Nickname,
+                                Team = preset.SlotsTemplate.Team,
+                                Race = preset.SlotsTemplate.Race
+                            },
+                            UndefinedValue = preset.DefaultValue,
+                            EnableUserTemplate = true,
+                            Resolvers = resolvers,
+                        };
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public DebuggerVariableProcessor CreateDebuggerInstance(string defaultValue)
+        {
+            return new DebuggerVariableProcessor(defaultValue);
+        }
+
+        #region Nested types
+
+        public sealed class DebuggerVariableProcessor : AbstractVariableProcessor, IDisposable
+        {
+            private DictionaryVariableResolver _coreVariableResolver = new DictionaryVariableResolver();
+            private ISlotVariablesResolver[] _resolvers;
+
+            public override event VariablesUpdatedDelegate Updated;
+            public override event PlayerStateChange PlayerStateChanged;
+
+            public override string Prefix => "";
+            public override CustomSlotDataVariableResolver.VariableResolversEnum Type => CustomSlotDataVariableResolver.VariableResolversEnum.None;
+            public ISlotVariablesResolver CoreResolver => _coreVariableResolver;
+            public override string DefaultValue { get; set; }
+
+            public DebuggerVariableProcessor(string defaultValue)
+            {
+                DefaultValue = defaultValue;
+                _coreVariableResolver.Updated += OnResolversVariablesUpdated;
+            }
+
+            private void OnResolversVariablesUpdated(ISlotVariablesResolver source, byte playerId)
+            {
+                Updated?.Invoke(source, playerId);
+            }
+
+            public void EmitPlayerEvent(byte playerId, PlayerStateType playerStateType)
+            {
+                PlayerStateChanged?.Invoke(playerId, playerStateType);
+            }
+
+            public void SetCoreVariables(System.Collections.Generic.IDictionary<string, string> variables)
+            {
+                _coreVariableResolver.SetVariables(variables);
+            }
+
+            public void SetResolvers(ISlotVariablesResolver[] slotVariablesResolvers)
+            {
+                if (_resolvers != null)
+                    throw new InvalidOperationException("_resolvers already set");
+                _resolvers = (ISlotVariablesResolver[])slotVariablesResolvers.Clone();
+                foreach (var slotVariablesResolver in _resolvers)
+                {
+                    slotVariablesResolver.Updated += OnResolversVariablesUpdated;
+                }
+            }
+
+            public override string ResolveVariable(byte playerId, string variableName)
+            {
+                variableName = variableName.ToUpper();
+
+                string result = _coreVariableResolver.ResolveVariable(playerId, variableName);
+                if (result == null)
+                {
+                    if (_resolvers != null)
+                    {
+                        foreach (var slotVariablesResolver in _resolvers)
+                        {
+                            if (result != null)
+                                break;
+                            result = slotVariablesResolver.ResolveVariable(playerId, variableName);
+                        }
+                    }
+                }
+
+                return result;
+            }
+
+            public override System.Collections.Generic.IReadOnlyDictionary<string, string> GetPlayerVariables(byte playerId)
+            {
+                var result = new System.Collections.Generic.Dictionary<string, string>();
+
+                foreach (var variable in _coreVariableResolver.GetPlayerVariables(playerId))
+                    result.Add(variable.Key, variable.Value);
+
+                if (_resolvers != null)
+                {
+                    foreach (var slotVariablesResolver in _resolvers)
+                    {
+                        foreach (var variable in slotVariablesResolver.GetPlayerVariables(playerId))
+                            result.Add(variable.Key, variable.Value);
+                    }
+                }
+
+                return result;
+            }
+
+            public void Dispose()
+            {
+                _coreVariableResolver.Updated -= OnResolversVariablesUpdated;
+                if (_resolvers == null)
+                    return;
+                foreach (var slotVariablesResolver in _resolvers)
+                {
+                    slotVariablesResolver.Updated -= OnResolversVariablesUpdated;
+                }
+            }
+        }
+
+        private class DictionaryVariableResolver : ISlotVariablesResolver
+        {
+            public event VariablesUpdatedDelegate Updated;
+
+            private System.Collections.Generic.Dictionary<string, string> _variables = new System.Collections.Generic.Dictionary<string, string>();
+
+            public void SetVariables(System.Collections.Generic.IDictionary<string, string> variables)
+            {
+                _variables.Clear();
+                foreach (var kv in variables)
+                    _variables.Add(kv.Key.ToUpper(), kv.Value);
+
+                Updated?.Invoke(this, 1);
+            }
+            public string Prefix => "CORE";
+            public CustomSlotDataVariableResolver.VariableResolversEnum Type => CustomSlotDataVariableResolver.VariableResolversEnum.None;
+
+            public string ResolveVariable(byte playerId, string variableName)
+            {
+                if (!variableName.StartsWith(Prefix + "_"))
+                    return null;
+                variableName = variableName.Substring(Prefix.Length + 1);
+                variableName = variableName.ToUpper();
+                if (variableName == "PLAYER_ID")
+                    return ((int)1).ToString();
+
+                string result;
+                if (_variables.TryGetValue(variableName, out result))
+                    return result;
+                return null;
+            }
+
+            public System.Collections.Generic.IReadOnlyDictionary<string, string> GetPlayerVariables(byte playerId)
+            {
+                var result = new System.Collections.Generic.Dictionary<string, string>();
+                foreach (var value in _variables)
+                    result.Add(Prefix + "_" + value.Key, value.Value);
+
+                return result;
+            }
+        }
+        
+        #endregion
+    }
+}

@@ -1,0 +1,40 @@
+using NLog;
+using NLog.Config;
+using NLog.Targets;
+using System;
+using System.IO;
+
+namespace AlveTo.Gui.Services
+{
+    public class LoggerService
+    {
+        public string LogPath { get; }
+
+        public LoggerService(string logPath)
+        {
+            if (logPath is null)
+                throw new ArgumentNullException(nameof(logPath));
+
+            LogPath = logPath;
+        }
+
+        public void InitializeLogger()
+        {
+            var config = new LoggingConfiguration();
+
+            var fileTarget = new FileTarget("gui")
+            {
+                FileName = Path.Combine(LogPath, $"gui-{DateTime.Today.ToString("dd-MM-yyyy")}.log"),
+                Layout = "${date:format=dd-MM-yyyy HH\\:mm\\:ss.fff} [${level}] [${logger}][${threadname}] ${message} ${onexception:inner=${newline}${stacktrace:format=ToString,Raw:topFrames=5}}",
+                Footer = '[' + App.VersionId + "] " + Environment.OSVersion.ToString() + '\n'
+            };
+
+            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Info, fileTarget, "Gui.*");
+            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Info, fileTarget, "Connector.*");
+            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Info, fileTarget, "GameLauncher.*");
+
+            LogManager.Configuration = config;
+        }
+
+    }
+}

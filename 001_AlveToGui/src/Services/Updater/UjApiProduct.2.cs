@@ -1,0 +1,91 @@
+using AlveTo.Gui.Models;
+using Newtonsoft.Json;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows;
+
+namespace AlveTo.Gui.Services.Updater
+{
+    sealed class UjApiProduct : UpdaterProduct
+    {
+		public UjApiProduct(UpdaterService updater): base(updater) 
+        {
+            if (CurrentVersion == "0.0.0.0")
+                State = UpdaterProductState.None;
+            else
+                State = UpdaterProductState.NotChecked;
+		}
+
+		public override string ProductId => "ujapi";
+
+		public static string UjApiPath => Path.Combine(Directory.GetParent(Assembly.GetEntryAssembly().Location).ToString(), "UjApi");
+
+        public static string UjApiExecutable => "UjAPILauncher.exe";
+
+        public static string Version
+        {
+            get
+            {
+                try
+                {
+                    return FileVersionInfo.GetVersionInfo(Path.Combine(UjApiPath, UjApiExecutable)).ProductVersion;
+                }
+                catch (Exception)
+                {
+                    return "0.0.0.0";
+                }
+            }
+        }
+
+        public override string CurrentVersion => Version;
+
+        public override bool CanSeparate => true;
+
+        public override UpdaterBatBuilder GetUpdateBatPart()
+        {
+            if (State != UpdaterProductState.ReadyToInstall)
+                throw new InvalidOperationException("Product not ready for update");
+            var tempDataPath = Path.Combine(TempPath, "data");
+            Utils.UnzipArchive(UpdateArchivePath, tempDataPath);
+            var manifest = JsonConvert.DeserializeObject<UpdaterManifest>(File.ReadAllText(Path.Combine(tempDataPath, "_manifest.json")));
+            var result = new UpdaterBatBuilder(UjApiPath);
+            result.AppendUpdateFiles(manifest, tempDataPath);
+            return result;
+        }
+
+        public override bool UninstallProduct()
+        {
+            if (State == UpdaterProductState.None)
+                throw new InvalidOperationException("Product not installed");
+            var result = new UpdaterBatBuilder(UjApiPath);
+            result.CheckLockAndAccess();
+            if (result.IsAnyFileLocked)
+            {
+                result.CommandErrorAsFatal = false;
+                result.AppendTaskKillBatCommand(UjApiExecutable);
+                result.AppendTaskKillBatCommand("war3.exe");
+                result.AppendTaskKillBatCommand("Warcraft III.exe");
+                result.CommandErrorAsFatal = true;
+            }
+            if (Directory.Exists(UjApiPath))
+            {
+                result.AppendDeleteFolderBatCommand(UjApiPath);
+            }
+            Directory.CreateDirectory(TempPath);
+            result.AppendDeleteFolderBatCommand(TempPath);
+            string uninstallBatPath = Path.Combine(App.Current.UpdaterService.TempPath, ProductId + "-uninstall.bat");
+            File.WriteAllText(uninstallBatPath, result.ToString(), Encoding.GetEncoding(866));
+            var result2 = Utils.RunProcess("cmd", new string[] { "/C", uninstallBatPath }, result.IsAnyFileLocked || result.IsAnyFileElevationRequired);
+            result2.WaitForExit();
+            if (result2.ExitCode == 0)
+            {
+                State = UpdaterProductState.None;
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlveTo.Connector.Models.Enums
+{
+    public enum LanGameState
+    {
+        Registered, Unregistered
+    }
+}

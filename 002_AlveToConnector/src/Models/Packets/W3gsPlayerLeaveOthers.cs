@@ -1,0 +1,38 @@
+using System.IO;
+
+namespace AlveTo.Connector.Models.Packets
+{
+    class W3gsPlayerLeaveOthers
+    {
+        public byte PlayerId { get; set; }
+
+        public int LeftCode { get; set; }
+
+        /// <summary>
+        /// Layout is the player id byte followed by a four-byte little-endian int32 code.
+        /// </summary>
+        public byte[] Assembly()
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream);
+            System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
+            writer.Write(PlayerId);
+            writer.Write(LeftCode);
+            return stream.ToArray();
+        }
+
+        public void Parse(byte[] data)
+        {
+            BinaryReader stream = new BinaryReader(new MemoryStream(data, false));
+            PlayerId = stream.ReadByte();
+            // Read() here takes one byte (or -1 at end of stream), not an int32, so it does not
+            // mirror what Assembly writes.
+            LeftCode = stream.Read();
+        }
+
+        public WarcraftIIIPacket ToPacket()
+        {
+            return new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.PlayerLeaveOthers, Assembly());
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace AlveTo.Connector.Services
+{
+    /// <summary>
+    /// Stage at which a handler runs.
+    /// </summary>
+    public enum HandlerType
+    {
+        PreQueue,
+        PreSend
+    }
+}

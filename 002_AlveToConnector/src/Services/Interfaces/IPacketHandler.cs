@@ -1,0 +1,24 @@
+using AlveTo.Connector.Models;
+
+namespace AlveTo.Connector.Services.Interfaces
+{
+    public enum PacketContinueAction
+    {
+        None, NoSend, Skip
+    }
+
+    /// <summary>
+    /// Orders are kept per direction, so one handler can run early for local traffic and late for
+    /// remote.
+    /// </summary>
+    public interface IPacketHandler
+    {
+        int OrderFromLocal { get; }
+
+        int OrderFromRemote { get; }
+
+        PacketContinueAction OnLocalPacket(WarcraftIIIPacket packet, System.Type source);
+
+        PacketContinueAction OnRemotePacket(WarcraftIIIPacket packet, System.Type source);
+    }
+}

@@ -5,12 +5,6 @@ using AlveTo.Connector.Models.Enums;
 using AlveTo.Connector.Models.Packets;
 using AlveTo.Connector.Services;
 using AlveTo.Connector.Services.Interfaces;
-using libc.hwid;
-using MihaZupan;
-using Newtonsoft.Json;
-using NLog;
-using System.Net.Sockets;
-using System.Security.Policy;
 
 namespace AlveTo.Connector
 {
@@ -20,17 +14,4 @@ namespace AlveTo.Connector
     public delegate void ConnectionStateChangeDelegate(ConnectorProxyService proxyService, ConnectionState newState);
 
     public delegate void RegisteredGameStateChangeDelegate(LanGame lanGame, LanGameState newState);
-}
-
-namespace AlveTo.Connector.Services
-{
-    /// <summary>
-    /// The stage a handler runs at, either before queuing or before sending.
-    /// </summary>
-    public enum HandlerType
-    {
-        PreQueue,
-        PreSend
-    }
-
 }

@@ -1,7 +1,7 @@
 using AlveTo.Connector.Services.Interfaces;
 using System;
 using System.Collections.Generic;
-using static AlveTo.Connector.Features.CustomSlotDataVariableResolver;
+using AlveTo.Connector.Features.CustomSlotDataVariableResolver;
 
 namespace AlveTo.Connector.Features
 {

@@ -260,10 +260,10 @@ namespace AlveTo.Connector.Features
 
         private void RewriteSlotsData()
         {
-            // Only while the lobby is in PendingEnterPassword and no slot info packet is in
+            // Only while in the lobby and no slot info packet is in
             // progress, to avoid echoing the one being forwarded.
             if (this.connectorProxyService.LobbyState.LastSlotInfo != null && !_processingSlotInfo
-                && this.connectorProxyService.LobbyState.State == LobbyStateType.PendingEnterPassword)
+                && this.connectorProxyService.LobbyState.State == LobbyStatus.Lobby)
             {
                 this.connectorProxyService.SendToLocalSocket(this.connectorProxyService.LobbyState.LastSlotInfo);
             }

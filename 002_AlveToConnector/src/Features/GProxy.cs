@@ -95,7 +95,7 @@ namespace AlveTo.Connector.Features
 			packetBuffer.Enqueue(packet);
 			totalPacketsReceivedFromLocal++;
 
-			if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3gsLeavereq))
+			if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.LeaveGame))
 			{
 				leaveReqSend = true;
 			}
@@ -122,7 +122,7 @@ namespace AlveTo.Connector.Features
 
 				if (this.reconnectData != null)
 				{
-					if (packet.IsType(W3GsTypes.W3gsIncomingAction))
+					if (packet.IsType(W3GsTypes.IncomingAction))
 					{
 						while (this.numEmptyActionsUsed < this.reconnectData.NumEmptyActions)
 						{
@@ -134,7 +134,7 @@ namespace AlveTo.Connector.Features
 						ScheduleEmptyActionTimer();
 					}
 
-					if (packet.IsType(W3GsTypes.W3gsIncomingAction2))
+					if (packet.IsType(W3GsTypes.IncomingAction2))
 					{
 						while (this.numEmptyActionsUsed < this.reconnectData.NumEmptyActions)
 						{
@@ -149,7 +149,7 @@ namespace AlveTo.Connector.Features
 
 			if (packet.HeaderConstant == HeaderConstants.Gps)
 			{
-				if (packet.IsType(GpsTypes.W3gsReconnect))
+				if (packet.IsType(GpsTypes.Init))
 				{
 					if (reconnectData == null)
 					{
@@ -170,7 +170,7 @@ namespace AlveTo.Connector.Features
 
 					return PacketContinueAction.Skip;
 				}
-				else if (packet.IsType(GpsTypes.W3gsReconnectAccepted))
+				else if (packet.IsType(GpsTypes.Reconnect))
 				{
 					if (reconnectData != null)
 					{
@@ -190,7 +190,7 @@ namespace AlveTo.Connector.Features
 
 					return PacketContinueAction.Skip;
 				}
-				else if (packet.IsType(GpsTypes.W3gsAck))
+				else if (packet.IsType(GpsTypes.Ack))
 				{
 					if (reconnectData != null)
 					{
@@ -201,7 +201,7 @@ namespace AlveTo.Connector.Features
 					}
 					return PacketContinueAction.Skip;
 				}
-				else if (packet.IsType(GpsTypes.W3gsReconnectRejected))
+				else if (packet.IsType(GpsTypes.Reject))
 				{
 					if (reconnectData != null)
 					{
@@ -408,7 +408,7 @@ namespace AlveTo.Connector.Features
 
 		private void SendEmptyAction()
 		{
-			connectorProxyService.SendToLocalSocket(new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.W3gsIncomingAction, new byte[2]));
+			connectorProxyService.SendToLocalSocket(new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.IncomingAction, new byte[2]));
 		}
 
 		private void StopLagScreen()

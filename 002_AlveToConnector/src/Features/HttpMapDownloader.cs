@@ -2,7 +2,6 @@ using AlveTo.Connector.Models;
 using AlveTo.Connector.Models.Packets;
 using AlveTo.Connector.Services;
 using AlveTo.Connector.Services.Interfaces;
-using MihaZupan;
 using NLog;
 using System;
 using System.IO;
@@ -56,14 +55,14 @@ namespace AlveTo.Connector.Features
 
 		public PacketContinueAction OnPreLocalPacket(WarcraftIIIPacket packet, Type source)
 		{
-			if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3gsMappartok))
+			if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.MapPartOk))
 			{
 				if (downloadMapTask != null)
 				{
 					return PacketContinueAction.Skip;
 				}
 			}
-			else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3gsMapsize))
+			else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.MapSize))
 			{
 				if (downloadMapTask != null)
 				{
@@ -92,7 +91,7 @@ namespace AlveTo.Connector.Features
 
 		public PacketContinueAction OnRemotePacket(WarcraftIIIPacket packet, Type source)
 		{
-			if (packet.HeaderConstant == HeaderConstants.Gps && packet.IsType(GpsTypes.CysalixMapDownloadLink))
+			if (packet.HeaderConstant == HeaderConstants.Gps && packet.IsType(GpsTypes.CysalixDownloadMapLink))
 			{
 				if (this.httpMapInfo == null)
 				{
@@ -106,7 +105,7 @@ namespace AlveTo.Connector.Features
 				}
 			}
 
-			if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3gsStartdownload))
+			if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.StartDownload))
 			{
 				if (this.downloadMapTask == null && this.httpMapInfo != null)
 				{
@@ -128,10 +127,7 @@ namespace AlveTo.Connector.Features
 			WebRequest webRequest = WebRequest.Create(httpMapInfo.Url);
 			if (connectorProxy.Connector.Settings.SocksOptions != null && connectorProxy.Connector.Settings.SocksOptions.HttpRequestsViaSocks)
 			{
-				webRequest.Proxy = new HttpToSocks5Proxy(
-					connectorProxy.Connector.Settings.SocksOptions.SocksHost, 
-					connectorProxy.Connector.Settings.SocksOptions.SocksPort
-					);
+				webRequest.Proxy = connectorProxy.Connector.GetWebProxy();
 			}
 
 

@@ -1,4 +1,3 @@
-using AlveTo.Connector.Exceptions;
 using AlveTo.Connector.Models;
 using AlveTo.Connector.Models.Enums;
 using AlveTo.Connector.Models.Packets;
@@ -86,7 +85,7 @@ namespace AlveTo.Connector.Features
 
         public PacketContinueAction OnLocalPacket(WarcraftIIIPacket packet, Type source)
         {
-            if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_CHAT_TO_HOST))
+            if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.ChatToHost))
             {
                 var chatCannel = new W3gsChatToHost();
                 chatCannel.Parse(packet.Paylaod);
@@ -120,7 +119,7 @@ namespace AlveTo.Connector.Features
                         break;
                 }
             }
-            else if(packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_CLIENTPLUGIN))
+            else if(packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.CysalixPluginData))
             {
                 _clientPluginEnabled = true;
             }
@@ -129,7 +128,7 @@ namespace AlveTo.Connector.Features
 
         public PacketContinueAction OnRemotePacket(WarcraftIIIPacket packet, Type source)
         {
-            if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_CHAT_FROM_HOST))
+            if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.ChatFromHost))
             {
                 var chatCannel = new W3gsChatFromHost();
                 chatCannel.Parse(packet.Paylaod);
@@ -180,7 +179,7 @@ namespace AlveTo.Connector.Features
 
                 Console.WriteLine($"[{chatType}]: {chatCannel.Message}");
             }
-            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_PLAYERINFO))
+            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.PlayerInfo))
             {
                 var playerInfo = new W3gsPlayerInfo();
                 playerInfo.Parse(packet.Paylaod);
@@ -188,7 +187,7 @@ namespace AlveTo.Connector.Features
                 // earlier entry.
                 _players[playerInfo.PlayerId] = playerInfo;
             }
-            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_PLAYERLEAVE_OTHERS))
+            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.PlayerLeaveOthers))
             {
                 var playerLeaveOthers = new W3gsPlayerLeaveOthers();
                 playerLeaveOthers.Parse(packet.Paylaod);
@@ -197,7 +196,7 @@ namespace AlveTo.Connector.Features
                 // with the player count.
                 _loadedPlayers.Remove(playerLeaveOthers.PlayerId);
             }
-            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_COUNTDOWN_START))
+            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.CountdownStart))
             {
                 // Countdown start ends the lobby; messages for the local player then pass nothing
                 // until the state changes again.
@@ -218,7 +217,7 @@ namespace AlveTo.Connector.Features
 
                 }
             }
-            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_GAMELOADED_OTHERS))
+            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.GameLoadedOthers))
             {
                 var gameLoadedOthers = new W3gsGameLoadedOthers();
                 gameLoadedOthers.Parse(packet.Paylaod);
@@ -231,7 +230,7 @@ namespace AlveTo.Connector.Features
                     _state = LobbyStatus.Game;
                 }
             }
-            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_START_LAG))
+            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.StartLag))
             {
                 var startLag = new W3gsStartLag();
                 startLag.Parse(packet.Paylaod);
@@ -243,14 +242,14 @@ namespace AlveTo.Connector.Features
                 }
                 Console.WriteLine($"Total laggers {_laggers.Count}");
             }
-            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_STOP_LAG))
+            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.StopLag))
             {
                 var stopLag = new W3gsStopLag();
                 stopLag.Parse(packet.Paylaod);
                 _laggers.Remove(stopLag.PlayerId);
                 Console.WriteLine($"Total laggers {_laggers.Count}");
             }
-            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_SLOTINFO))
+            else if (packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.SlotInfo))
             {
                 var slotInfo = new W3gsSlotInfo();
                 slotInfo.Parse(packet.Paylaod);

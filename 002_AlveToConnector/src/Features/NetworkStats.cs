@@ -1,6 +1,5 @@
 using AlveTo.Connector.Models;
 using AlveTo.Connector.Models.Packets;
-using AlveTo.Connector.SelfAPI.Models.Packets;
 using AlveTo.Connector.Services;
 using AlveTo.Connector.Services.Interfaces;
 using AlveTo.Connector.Utils;

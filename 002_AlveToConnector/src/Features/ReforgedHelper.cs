@@ -37,7 +37,7 @@ namespace AlveTo.Connector.Features
         {
             // Runs once: the first lobby-state packet enables the helper and sends chat data for
             // the players already known.
-            if (!enabled && packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3_REFORGEDLOBBY_STATE))
+            if (!enabled && packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.ReforgedLobbyState))
             {
                 enabled = true;
                 this.SendPacketsForChat(connectorProxy.LobbyState.PlayerId, connectorProxy.LobbyState.PlayerName, "p001");
@@ -48,7 +48,7 @@ namespace AlveTo.Connector.Features
                 };
             }
 
-            if (enabled && packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_CHAT_TO_HOST))
+            if (enabled && packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.ChatToHost))
             {
                 var chatCannel = new W3gsChatToHost();
                 chatCannel.Parse(packet.Paylaod);
@@ -66,7 +66,7 @@ namespace AlveTo.Connector.Features
         public PacketContinueAction OnRemotePacket(WarcraftIIIPacket packet, Type source)
         {
             // Players who join after enabling get their chat data as their info arrives.
-            if (enabled && packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.W3GS_PLAYERINFO))
+            if (enabled && packet.HeaderConstant == HeaderConstants.W3Gs && packet.IsType(W3GsTypes.PlayerInfo))
             {
                 W3gsPlayerInfo playerInfo = new W3gsPlayerInfo();
                 playerInfo.Parse(packet.Paylaod);

@@ -50,5 +50,7 @@ namespace AlveTo.Connector.Models
         IncomingAction2 = 0x48,
         ChatChannel = 0x59,
         CysalixPluginData = 0x4C,
+        // Sent by a Reforged client in its lobby; the value is a guess, next to ChatChannel.
+        ReforgedLobbyState = 0x5A,
     }
 }

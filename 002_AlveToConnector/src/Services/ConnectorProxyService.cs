@@ -7,7 +7,9 @@ using NLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+#if WINDOWS
 using System.Windows.Forms;
+#endif
 
 namespace AlveTo.Connector.Services
 {
@@ -279,7 +281,9 @@ namespace AlveTo.Connector.Services
             catch (Exception e)
             {
                 log.Error(e, $"Unexpected exception during a call to ProcessDisconnect. Source = {source}, Continue action = {mostImportantAction}");
+#if WINDOWS
                 MessageBox.Show($"Отправьте эту ошибку в Discord\nUnexpected exception during a call to ProcessDisconnect. Source = {source}, Continue action = {mostImportantAction}", "Ошибка, которую хотим устранить");
+#endif
                 Dispose();
             }
         }
@@ -627,7 +631,7 @@ namespace AlveTo.Connector.Services
                                 // local side is reported as disconnected.
                                 if (packet.HeaderConstant == HeaderConstants.W3Gs)
                                 {
-                                    if (packet.IsType(W3GsTypes.LEAVEREQ))
+                                    if (packet.IsType(W3GsTypes.LeaveGame))
                                     {
                                         throw new ClientLeaveException("Client request disconnect");
                                     }

@@ -199,7 +199,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 // Fuck infinite timeout
                 webRequest.Timeout = 15 * 1000;
                 webRequest.Method = "GET";
-                webRequest.Proxy = _connector.GetWebProxy();
+                webRequest.Proxy = Connector.GetWebProxy(SocksOptions);
 
                 // A cancelled token aborts the request. That surfaces as a WebException with
                 // status RequestCanceled, which is not logged.

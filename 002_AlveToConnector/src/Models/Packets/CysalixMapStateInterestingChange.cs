@@ -22,7 +22,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.CysalixMapStateInterestingChange, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.CysalixHttpDownloadInterestStateChange, Assembly());
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using AlveTo.Connector.Features;
+using CustomSlotDataVariableResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver;
 using AlveTo.Connector.Services.Interfaces;
 using AlveTo.Connector.Utils;
 using NLog;

@@ -47,7 +47,7 @@ namespace AlveTo.Connector.Models.Packets
         /// <returns>WW3 пакет сформированный в соответствии со своим игровым заголовком</returns>
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.ACK, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.Ack, Assembly());
         }
     }
 }

@@ -46,7 +46,7 @@ namespace AlveTo.Connector.Models.Packets
         /// <returns>WW3 пакет сформированный в соответствии со своим игровым заголовком</returns>
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.RECONNECT, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.Reconnect, Assembly());
         }
 
         /// <summary>

@@ -66,8 +66,7 @@ namespace AlveTo.Connector.Models.Packets
             writer.Write((byte) 0);
             writer.Write(SlotsTotal);
             writer.Write(MapGameType);
-            // Four fixed bytes sent between the game type and the open-slot count. Parse reads no
-            // such field, so its layout differs from Assembly here.
+            // Four fixed bytes sent between the game type and the open-slot count; Parse skips them.
             writer.Write(new byte[] {1, 0, 0, 0});
             writer.Write(SlotsOpen);
             writer.Write(UpTime);
@@ -101,6 +100,7 @@ namespace AlveTo.Connector.Models.Packets
 
             SlotsTotal = reader.ReadUInt32();
             MapGameType = reader.ReadBytes(4);
+            reader.ReadBytes(4);
             SlotsOpen = reader.ReadUInt32();
             UpTime = reader.ReadUInt32();
             HostPort = reader.ReadUInt16();

@@ -2,11 +2,6 @@ using AlveTo.Connector.Models;
 
 namespace AlveTo.Connector.Services.Interfaces
 {
-    public enum PacketContinueAction
-    {
-        None, NoSend, Skip
-    }
-
     /// <summary>
     /// Orders are kept per direction, so one handler can run early for local traffic and late for
     /// remote.

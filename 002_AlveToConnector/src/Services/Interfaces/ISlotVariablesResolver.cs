@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace AlveTo.Connector.Services.Interfaces
 {
-    public delegate void VariablesUpdatedDelegate(ISlotVariablesResolver sender, byte playerId);
-
     public interface ISlotVariablesResolver
     {
         /// <summary>

@@ -1,7 +1,0 @@
-namespace AlveTo.Connector.Models.Enums
-{
-    public enum LanGameState
-    {
-        Registered, Unregistered
-    }
-}

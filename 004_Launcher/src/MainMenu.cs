@@ -323,10 +323,14 @@ namespace Launcher
                 try
                 {
                     //Create our pipe info for clients to request
-                    PipeSecurity pipeSecurity = new PipeSecurity();
-                    pipeSecurity.AddAccessRule(new PipeAccessRule(WindowsIdentity.GetCurrent().User, PipeAccessRights.ReadWrite, AccessControlType.Allow));
-                    //Create and give our pipe server info for requests
-                    Server = new NamedPipeServerStream("UjAPI_App", PipeDirection.In, 100, PipeTransmissionMode.Message, PipeOptions.None, 0, 0, pipeSecurity);
+                    PipeSecurity pipeSecurity = null;
+                    if (ProcessAPI.IsWindows)
+                    {
+                        pipeSecurity = new PipeSecurity();
+                        pipeSecurity.AddAccessRule(new PipeAccessRule(WindowsIdentity.GetCurrent().User, PipeAccessRights.ReadWrite, AccessControlType.Allow));
+                    }
+                    //Create and give our pipe server info for requests (Message mode and security where the system has them)
+                    Server = new NamedPipeServerStream("UjAPI_App", PipeDirection.In, 100, pipeSecurity != null ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, pipeSecurity);
                     //Wait for client to connect and start connecting
                     Server.WaitForConnection();
 
@@ -352,6 +356,8 @@ namespace Launcher
             string lnchData = "";
             foreach (string arg in args)
             {
+                if (arg.StartsWith("-") && lnchData.EndsWith(" "))
+                    lnchData = lnchData.TrimEnd() + "\n";
                 if (arg.Contains("-loadfile") || arg.Contains("-ujapi") || arg.Contains("-lua") || arg.Contains("-launch") || arg.Contains("-gamepath") || arg.Contains("-editorpath"))
                     lnchData += arg + " ";
                 else
@@ -367,7 +373,7 @@ namespace Launcher
 
             if(Array.IndexOf<string>(args, "-justdoupdate") > -1)
             {
-                string tempFile = "UjAPI_Update.zip";
+                string tempFile = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "UjAPI_Update.zip");
                 ZipArchive archive = ZipFile.Open(tempFile, ZipArchiveMode.Read);
 
                 if(archive != null)
@@ -395,7 +401,7 @@ namespace Launcher
                         // We presume there is a order
                         try
                         {
-                            using (Stream st = new FileStream(completeFileName, FileMode.Open))
+                            using (Stream st = new FileStream(completeFileName, FileMode.OpenOrCreate))
                             {
                                 st.Close();
                                 file.ExtractToFile(completeFileName, true);
@@ -412,8 +418,8 @@ namespace Launcher
                     tempFile = "";
 
                     string fullPath = Assembly.GetExecutingAssembly().Location;
-                    string destPath = Path.GetFileNameWithoutExtension(fullPath);
-                    destPath = destPath.Replace("Old", "");
+                    string destPath = Path.GetFileName(fullPath);
+                    destPath = Path.Combine(Path.GetDirectoryName(fullPath), destPath.Replace("Old", ""));
 
                     // Start our new application
                     // Restart our new application
@@ -423,6 +429,7 @@ namespace Launcher
                     newProcess.StartInfo.Arguments = "";
                     newProcess.Start();
                     Close();
+                    return true;
                 }
             }
 
@@ -431,22 +438,18 @@ namespace Launcher
 
             try
             {
-                bool isAppRunning = Directory.GetFiles(@"\\.\pipe\").Contains(@"\\.\pipe\UjAPI_App");
-
-                //We wish to find out if we already have another process open and if so send our data to it
-                if (isAppRunning)
+                //We wish to find out if we already have another process open and if so send our data to it: its pipe takes our connection
+                using (NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", "UjAPI_App", PipeDirection.Out))
                 {
-                    using (NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", "UjAPI_App", PipeDirection.Out))
+                    pipeClient.Connect(100);
+                    using (StreamWriter writer = new StreamWriter(pipeClient))
                     {
-                        pipeClient.Connect(100);
-                        using (StreamWriter writer = new StreamWriter(pipeClient))
-                        {
-                            writer.Write(lnchData);
-                        }
+                        writer.Write(lnchData);
                     }
-                    return true;
                 }
+                return true;
             }
+            catch (TimeoutException) { }
             catch (Exception) { Close(); return false; }
 
             try
@@ -478,7 +481,7 @@ namespace Launcher
             HideToTray_CB.Checked = data.GetSetting(Settings.UJAPISection, "IsHideToTray", false);
             // Clean Up old exe if available after update
             string currentPath = Assembly.GetExecutingAssembly().Location;
-            string destPath = Path.GetFileNameWithoutExtension(currentPath) + "Old.exe";
+            string destPath = Path.Combine(Path.GetDirectoryName(currentPath), Path.GetFileNameWithoutExtension(currentPath) + "Old.exe");
             if (File.Exists(destPath))
                 File.Delete(destPath);
 
@@ -524,7 +527,7 @@ namespace Launcher
             if (downloadLink == null)
                 return;
 
-            string destFile = "UjAPI_Update.zip";
+            string destFile = Path.Combine(Path.GetDirectoryName(currentPath), "UjAPI_Update.zip");
             if (File.Exists(destFile))
                 File.Delete(destFile);
 
@@ -545,6 +548,9 @@ namespace Launcher
 
         private void MainMenu_Load(object sender, EventArgs e)
         {
+            // Load once (Mono raises it again when the window is made anew, e.g. hidden to the tray)
+            if (m_ProcessPath != null)
+                return;
             //Don't duplicate our process
             m_ProcessPath = Assembly.GetExecutingAssembly().GetName();
             Process[] processes = Process.GetProcessesByName(m_ProcessPath.Name);

@@ -7,7 +7,7 @@ namespace AlveTo.GameLauncher.Models
     public class UjApiSettings : WarcraftSettings
     {
         /// <summary>
-        /// Path to uj_api.dll file
+        /// Path to UjAPILauncher.exe, which loads uj_api.dll into the game
         /// </summary>
         public string UjApiPath { get; set; }
 

@@ -6,7 +6,7 @@ namespace AlveTo.GameLauncher.Models
     public class WarcraftSettings
     {
         /// <summary>
-        /// Path to game folder (e.x. c:\Program Files (x86)\Warcraft III)
+        /// Path to game executable file (e.x. c:\Program Files (x86)\Warcraft III\Warcraft III.exe)
         /// </summary>
         public string WarcraftPath { get; set; }
 
@@ -24,5 +24,10 @@ namespace AlveTo.GameLauncher.Models
         /// Removes map single file size limit
         /// </summary>
         public bool MapLimitBypass { get; set; }
+
+        /// <summary>
+        /// Enables fast game menu
+        /// </summary>
+        public bool FastMenu { get; set; }
     }
 }

@@ -10,6 +10,7 @@ using System.Windows.Threading;
 using CommunityToolkit.Mvvm.Messaging;
 using HandyControl.Themes;
 using HandyControl.Tools;
+using AlveTo.Gui.Commands;
 using AlveTo.Gui.Exceptions;
 using AlveTo.Gui.Models.Messages;
 using AlveTo.Gui.Properties.Langs;
@@ -67,6 +68,13 @@ namespace AlveTo.Gui
         private string _settingsPath;
 
         private ApplicationState _applicationState = ApplicationState.Starting;
+
+        private HttpArgsService _httpArgsService;
+
+        /// <summary>
+        /// The update check made at start; a launchgame link waits for it.
+        /// </summary>
+        private Task _startUpdatesCheck = Task.CompletedTask;
 
         public App()
         {
@@ -152,6 +160,9 @@ namespace AlveTo.Gui
             CustomSlotsService = new CustomSlotsService();
 
             ConnectorService.Initialize();
+            _startUpdatesCheck = UpdaterService.CheckUpdates();
+            _httpArgsService = new HttpArgsService();
+            _httpArgsService.UrlReceived += url => ProcessArgs(new[] { url });
 
             _applicationState = ApplicationState.Started;
 
@@ -177,7 +188,9 @@ namespace AlveTo.Gui
             // Clears the running mark so the next launch starts instead of forwarding its
             // arguments.
             _instanceManager.SetStopped();
+            _httpArgsService?.Dispose();
             ConnectorService.Shutdown();
+            GameLauncherService?.Dispose();
             UpdaterService.Dispose();
         }
 
@@ -243,19 +256,20 @@ namespace AlveTo.Gui
         }
 
         /// <summary>
-        /// Returns a faulted task instead of throwing, so callers see the error when they await.
-        /// The UjApi part only has to be Actual for versions with ForcedUj.
+        /// Like the launcher's own task, the task returned is not started yet; on a product that is
+        /// not Actual it faults once started, so callers see the error when they await. The UjApi
+        /// part only has to be Actual for versions with ForcedUj.
         /// </summary>
         public Task LaunchGame(IVersion version)
         {
             if (UpdaterService.ConnectorProduct.State != UpdaterProductState.Actual)
             {
-                return Task.FromException(new DeprecatedProductException(UpdaterService.ConnectorProduct));
+                return new Task(() => throw new DeprecatedProductException(UpdaterService.ConnectorProduct));
             }
 
             if (version.ForcedUj && UpdaterService.UjApiProduct.State != UpdaterProductState.Actual)
             {
-                return Task.FromException(new DeprecatedProductException(UpdaterService.UjApiProduct));
+                return new Task(() => throw new DeprecatedProductException(UpdaterService.UjApiProduct));
             }
 
             var launchSettings = SettingsService.GetLaunchSettings(version.Name);
@@ -290,6 +304,17 @@ namespace AlveTo.Gui
                         return true;
                     }
                 }
+                else if (uri.Host.Equals("launchgame"))
+                {
+                    if (_applicationState == ApplicationState.Started)
+                    {
+                        // The desktop shortcut's link: the same launch as the launch button, once
+                        // the start's update check has set the products' state.
+                        var version = System.Web.HttpUtility.ParseQueryString(uri.Query)["version"];
+                        _startUpdatesCheck.ContinueWith(_ => Dispatcher.Invoke(() => new LaunchGameCommand().Execute(version)));
+                        return true;
+                    }
+                }
                 else if (uri.Host.Equals("register"))
                 {
                     // When not elevated, the reply is false and the protocol registration is not
@@ -307,6 +332,7 @@ namespace AlveTo.Gui
                     // Returns false afterwards, so the same arguments are still forwarded or
                     // replayed.
                     LoggerService.MinLogLevel = LogLevel.Trace;
+                    LoggerService.UpdateLoggers();
                 }
             }
             catch (Exception ex)

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using AlveTo.Gui.ViewModels.CustomSlots;
-using AlveTo.Payloads;
 
 namespace AlveTo.Gui.Controls {
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using AlveTo.Macros.Conditions;
 
 namespace AlveTo.Gui.Controls {
     /// <summary>

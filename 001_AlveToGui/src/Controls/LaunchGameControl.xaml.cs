@@ -1,6 +1,5 @@
 using AlveTo.Gui.Commands;
 
-using Microsoft.Xaml.Behaviors.Layout;
 
 using System.Windows.Controls;
 

@@ -121,7 +121,7 @@ namespace AlveTo.Gui.Services
             public override event PlayerStateChange PlayerStateChanged;
 
             public override string Prefix => "";
-            public override CustomSlotDataVariableResolver.VariableResolversEnum Type => CustomSlotDataVariableResolver.VariableResolversEnum.None;
+            public override CustomSlotDataVariableResolver.VariableResolversEnum Type => CustomSlotDataVariableResolver.VariableResolversEnum.Unknown;
             public ISlotVariablesResolver CoreResolver => _coreVariableResolver;
             public override string DefaultValue { get; set; }
 
@@ -224,7 +224,7 @@ namespace AlveTo.Gui.Services
                 Updated?.Invoke(this, 1);
             }
             public string Prefix => "CORE";
-            public CustomSlotDataVariableResolver.VariableResolversEnum Type => CustomSlotDataVariableResolver.VariableResolversEnum.None;
+            public CustomSlotDataVariableResolver.VariableResolversEnum Type => CustomSlotDataVariableResolver.VariableResolversEnum.Unknown;
 
             public string ResolveVariable(byte playerId, string variableName)
             {

@@ -24,7 +24,7 @@ namespace AlveTo.Gui.Services
         {
             Dispatcher.Invoke(() =>
             {
-                App.Current.ApplicationMessenger.Send(new GameLauncherLaunchStateMessage { CurrentLaunchedVersion = newState == LaunchState.Started ? version : null });
+                App.Current.ApplicationMessenger.Send(new GameLauncherLaunchStateMessage { CurrentLaunchedVersion = newState == LaunchState.Launch ? version : null });
                 UpdateEnabledUdpVersions();
             });
         }

@@ -4,7 +4,6 @@ using AlveTo.Connector.Services.Interfaces;
 using AlveTo.Gui.Models.Settings;
 using AlveTo.GameLauncher;
 using AlveTo.GameLauncher.Models;
-using MihaZupan;
 using NLog;
 using Newtonsoft.Json;
 using System;
@@ -135,10 +134,12 @@ namespace AlveTo.Gui.Services
             if (!GeneralConfigurationModel.SocksEnabled || !GeneralConfigurationModel.HttpViaSocks)
                 return null;
 
+            var proxy = new WebProxy($"socks5://{GeneralConfigurationModel.SocksHost}:{(int)GeneralConfigurationModel.SocksPort}");
             if (string.IsNullOrEmpty(GeneralConfigurationModel.SocksUsername) || string.IsNullOrEmpty(GeneralConfigurationModel.SocksPassword))
-                return new HttpToSocks5Proxy(GeneralConfigurationModel.SocksHost, (int)GeneralConfigurationModel.SocksPort);
+                return proxy;
 
-            return new HttpToSocks5Proxy(GeneralConfigurationModel.SocksHost, (int)GeneralConfigurationModel.SocksPort, GeneralConfigurationModel.SocksUsername, GeneralConfigurationModel.SocksPassword);
+            proxy.Credentials = new NetworkCredential(GeneralConfigurationModel.SocksUsername, GeneralConfigurationModel.SocksPassword);
+            return proxy;
         }
 
         public Settings GetConnectorSettings()

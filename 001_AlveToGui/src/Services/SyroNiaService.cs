@@ -53,7 +53,7 @@ namespace AlveTo.Gui.Services
         {
             if (_connector == null)
                 throw new InvalidOperationException("ConnectorService not started");
-            var url = Mono.Web.HttpUtility.ParseQueryString(uri.Query);
+            var url = System.Web.HttpUtility.ParseQueryString(uri.Query);
             var game = new IncomingConnectorGame();
             game.Token = url["token"];
             game.RemoteHost = url["connectHost"];
@@ -108,14 +108,14 @@ namespace AlveTo.Gui.Services
 
         private void Connector_RegisteredGameStateChanged(LanGame lanGame, Connector.Models.Enums.LanGameState newState)
         {
-            if(newState == LanGameState.Accessible)
+            if(newState == LanGameState.Registered)
             {
                 App.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     App.Current.ApplicationMessenger.Send(new ConnectorGameMessage() { Action = ConnectorGameAction.Added, Game = lanGame, });
                 }));
             }
-            else if (newState == LanGameState.NotAccessible)
+            else if (newState == LanGameState.Unregistered)
             {
                 App.Current.Dispatcher.Invoke(new Action(() =>
                 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AlveTo.Connector.Features.CustomSlotDataVariableResolver;
+using ConditionResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionResolver;
 
 namespace AlveTo.Gui.ViewModels
 {

@@ -27,6 +27,7 @@ namespace AlveTo.Gui.ViewModels
         private bool _openGlMode;
         private bool _devMode;
         private bool _mapLimitBypas;
+        private bool _fastMenu;
 
         [Reactive]
         public ObservableCollection<GameVersionConfigurationViewModel> VersionConfigurations
@@ -86,6 +87,12 @@ namespace AlveTo.Gui.ViewModels
             get => _mapLimitBypas;
             set => this.RaiseAndSetIfChanged(ref _mapLimitBypas, value);
         }
+        [Reactive]
+        public bool FastMenu
+        {
+            get => _fastMenu;
+            set => this.RaiseAndSetIfChanged(ref _fastMenu, value);
+        }
 
         public GameLauncherConfigurationViewModel(GameLauncherConfigurationModel gameLauncherConfigurationModel)
         {
@@ -93,6 +100,7 @@ namespace AlveTo.Gui.ViewModels
             OpenGlMode = gameLauncherConfigurationModel.OpenGlMode;
             DevMode = gameLauncherConfigurationModel.DevMode;
             MapLimitBypass = gameLauncherConfigurationModel.MapLimitBypass;
+            FastMenu = gameLauncherConfigurationModel.FastMenu;
 
             VersionConfigurations = new ObservableCollection<GameVersionConfigurationViewModel>();
             EnabledVersions = new ObservableCollection<string>();
@@ -213,7 +221,8 @@ namespace AlveTo.Gui.ViewModels
                 OpenGlMode = OpenGlMode,
                 DevMode = DevMode,
                 VersionsConfig = config,
-                MapLimitBypass = MapLimitBypass
+                MapLimitBypass = MapLimitBypass,
+                FastMenu = FastMenu
             };
         }
     }

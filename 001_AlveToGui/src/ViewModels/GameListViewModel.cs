@@ -29,7 +29,7 @@ namespace AlveTo.Gui.ViewModels
 				{
 					switch (message.Action)
 					{
-						case ConnectorGameAction.Add:
+						case ConnectorGameAction.Added:
 							AddGame(message.Game); 
 							break;
 						case ConnectorGameAction.Removed:

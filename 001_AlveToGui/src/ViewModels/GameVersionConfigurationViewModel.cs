@@ -81,11 +81,11 @@ namespace AlveTo.Gui.ViewModels
 
         private void CreateShortcutAction(string version)
         {
-            // The created COM object is used through the WshShell interface to build a .lnk file.
-            var wScriptShell = (IWshRuntimeLibrary.WshShell)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
+            // The created COM object is used late-bound, as the WshShell interface, to build a .lnk file.
+            dynamic wScriptShell = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
             // The same version always maps to the same desktop file name.
-            var DesktopPath = wScriptShell.SpecialFolders["Desktop"] + $"\\Launch Warcraft III {version}.lnk";
-            var wScriptShortcut = (IWshRuntimeLibrary.IWshShortcut)wScriptShell.CreateShortcut(DesktopPath);
+            string DesktopPath = wScriptShell.SpecialFolders["Desktop"] + $"\\Launch Warcraft III {version}.lnk";
+            var wScriptShortcut = wScriptShell.CreateShortcut(DesktopPath);
             wScriptShortcut.TargetPath = System.Reflection.Assembly.GetEntryAssembly().Location;
             // The version is URI-escaped and the whole argument quoted, so "1.26 a" becomes
             // "…launchgame?version=1.26%20a".

@@ -60,17 +60,4 @@ namespace AlveTo.Gui.ViewModels
             }
         }
     }
-
-    internal class LaunchGameItemViewModel
-    {
-        public LaunchGameCommand LaunchGameCommand { get; }
-
-        public string Version { get; }
-
-        public LaunchGameItemViewModel(LaunchGameCommand launchGameCommand, string version)
-        {
-            LaunchGameCommand = launchGameCommand;
-            Version = version;
-        }
-    }
 }

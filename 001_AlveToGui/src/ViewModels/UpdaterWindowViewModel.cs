@@ -5,12 +5,10 @@ using System.Windows;
 using System.Windows.Input;
 using HandyControl.Controls;
 using AlveTo.Gui.Commands;
-using AlveTo.Gui.Enums;
 using AlveTo.Gui.Properties.Langs;
 using AlveTo.Gui.Services;
 using AlveTo.Gui.Services.Updater;
 using DynamicData.Binding;
-using Microsoft.Xaml.Behaviors.Core;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using MessageBox = HandyControl.Controls.MessageBox;
@@ -58,8 +56,8 @@ public class UpdaterWindowViewModel : ReactiveObject, IDisposable
             // Download and cancel run without asking, unlike install and uninstall.
             DownloadCommand = new ActionDelegateCommand(() => { _product.StartDownloadUpdate(); });
             CancelDownloadCommand = new ActionDelegateCommand(() => { _product.CancelDownload(); });
-            InstallCommand = new ActionCommand(InstallAction);
-            UninstallCommand = new ActionCommand(UninstallAction);
+            InstallCommand = new ActionDelegateCommand(InstallAction);
+            UninstallCommand = new ActionDelegateCommand(UninstallAction);
 
             // WhenValueChanged emits the current value on subscription, so each property is filled
             // at construction, not only after the first change.
@@ -96,7 +94,7 @@ public class UpdaterWindowViewModel : ReactiveObject, IDisposable
             // false.
             _product.WhenAnyValue(m => m.State, m => m.CanSeparate)
                 .Select(v => 
-                    (v.Item1 is not UpdaterProductState.None or UpdaterProductState.Downloading or UpdaterProductState.Error or UpdaterProductState.DownloadError or UpdaterProductState.ReadyToInstall)
+                    (v.Item1 is not (UpdaterProductState.None or UpdaterProductState.Downloading or UpdaterProductState.CheckError or UpdaterProductState.DownloadError or UpdaterProductState.ReadyToInstall))
                     && v.Item2)
                 .ToPropertyEx(this, x => x.UninstallButtonVisible);
 

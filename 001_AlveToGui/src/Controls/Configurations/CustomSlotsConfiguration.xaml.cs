@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using GelConditionType = AlveTo.Macros.Gel.GelConditionType;
-using AlveTo.Macros.Gel;
 
 namespace AlveTo.Gui.Controls.Configurations {
     /// <summary>

@@ -26,7 +26,7 @@ namespace AlveTo.Gui.ViewModels.CustomSlots
     {
         [Reactive] public string ErrorString { get; set; }
 
-        public override Connector.Features.CustomSlotDataVariableResolver.VariableResolversEnum Type => Connector.Features.CustomSlotDataVariableResolver.VariableResolversEnum.CONDITION;
+        public override Connector.Features.CustomSlotDataVariableResolver.VariableResolversEnum Type => Connector.Features.CustomSlotDataVariableResolver.VariableResolversEnum.Condition;
         public ObservableCollection<ConditionVariable> ConditionVariables { get; }
         
         public ICommand CreateVariableCommand { get; }

@@ -3,7 +3,6 @@ using AlveTo.Gui.Models.Settings;
 using AlveTo.Gui.Models.Settings.CustomSlots;
 using AlveTo.Gui.Services;
 using AlveTo.Gui.Services.Interfaces;
-using Microsoft.Xaml.Behaviors.Core;
 using ReactiveUI.Fody.Helpers;
 using System;
 using System.Collections.Generic;

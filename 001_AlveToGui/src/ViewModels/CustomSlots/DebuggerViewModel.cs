@@ -15,7 +15,7 @@ using AlveTo.Connector.Models;
 using AlveTo.Connector.Models.Enums;
 using AlveTo.Connector.Services.Interfaces;
 using AlveTo.Gui.Commands;
-using AlveTo.Gui.Services.CustomSlotsService;
+using static AlveTo.Gui.Services.CustomSlotsService;
 using AlveTo.Gui.Windows;
 
 namespace AlveTo.Gui.ViewModels.CustomSlots {
@@ -171,9 +171,9 @@ namespace AlveTo.Gui.ViewModels.CustomSlots {
                     Clipboard.SetText(sb.ToString());
                 });
                 processor.SetResolvers(resolvers.ToArray());
-                // Runs after SetResolvers, so the Created event is emitted with the resolvers
+                // Runs after SetResolvers, so the Joined event is emitted with the resolvers
                 // already in place.
-                processor.EmitPlayerEvent(FromPlayerId, PlayerStateType.Created);
+                processor.EmitPlayerEvent(FromPlayerId, PlayerStateType.Joined);
                 processor.DefaultValue = presetSetup.DefaultValue;
             }
         }

@@ -1,4 +1,5 @@
 using AlveTo.Connector.Features.CustomSlotDataVariableResolver;
+using ConditionResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionResolver;
 using AlveTo.Gui.Commands;
 using AlveTo.Gui.Models.Settings;
 using ReactiveUI;
@@ -45,7 +46,7 @@ namespace AlveTo.Gui.ViewModels.CustomSlots
 
 
         [Reactive] public string DefaultValue { get; set; }
-        public ConditionResolver.ConditionType Type => ConditionResolver.ConditionType.ENUM;
+        public ConditionResolver.ConditionType Type => ConditionResolver.ConditionType.Enum;
 
         public ICommand CreateConditionCommand { get; }
         public ICommand DeleteConditionCommand { get; }

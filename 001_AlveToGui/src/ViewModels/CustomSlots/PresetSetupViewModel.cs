@@ -7,6 +7,7 @@ using System.Windows.Input;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using AlveTo.Connector.Features.CustomSlotDataVariableResolver;
+using ConditionResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionResolver;
 using AlveTo.Connector.Models.Enums;
 using AlveTo.Gui.Commands;
 using AlveTo.Gui.Exceptions;

@@ -1,4 +1,5 @@
 using AlveTo.Connector.Features.CustomSlotDataVariableResolver;
+using ConditionResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionResolver;
 using AlveTo.Gui.Models.Settings.CustomSlots;
 using AlveTo.Gui.Services;
 using AlveTo.Gui.Services.Interfaces;

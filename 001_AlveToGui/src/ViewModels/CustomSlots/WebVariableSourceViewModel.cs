@@ -6,6 +6,7 @@ using System.Reactive.Linq;
 using ReactiveUI;
 using DynamicData.Binding;
 using AlveTo.Gui.Models.Settings.CustomSlots;
+using AlveTo.Connector.Features.CustomSlotDataVariableResolver;
 using AlveTo.Gui.Services.Interfaces;
 
 
@@ -22,7 +23,7 @@ namespace AlveTo.Gui.ViewModels.CustomSlots
 
 
         [Reactive] public string Url { get; set; }
-        public override CustomSlotDataVariableResolver.VariableResolversEnum Type => CustomSlotDataVariableResolver.VariableResolversEnum.WEB;
+        public override VariableResolversEnum Type => VariableResolversEnum.Web;
 
         [ObservableAsProperty] public string Description { get; }
 

@@ -1,4 +1,5 @@
 using AlveTo.Connector.Features.CustomSlotDataVariableResolver;
+using ConditionResolver = AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionResolver;
 
 namespace AlveTo.Gui.Models.Settings.CustomSlots;
 

@@ -511,7 +511,7 @@ namespace Launcher
                 return;
 
 
-            // Copy our exe into the current directory as the updater
+            // Copy our exe beside us as the updater
             var bytes = File.ReadAllBytes(currentPath);
             File.WriteAllBytes(destPath, bytes);
 

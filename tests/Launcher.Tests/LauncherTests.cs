@@ -8,7 +8,7 @@ using System.Threading;
 using Launcher;
 using Xunit;
 
-// The launcher's copies share one pipe name and the tests read the console: one test at a time
+// The tests read the console: one test at a time
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Launcher.Tests
@@ -60,6 +60,8 @@ namespace Launcher.Tests
         Process Mono(string exe, string args, StringBuilder output = null)
         {
             var info = new ProcessStartInfo("mono", $"\"{exe}\" {args}") { WorkingDirectory = m_Temp, UseShellExecute = false, RedirectStandardOutput = true };
+            // The pipe lives in the temp folder: each test's copies get their own
+            info.EnvironmentVariables["TMPDIR"] = m_Temp;
             Process process = Process.Start(info);
             process.OutputDataReceived += (sender, e) => { lock (output ?? new StringBuilder()) output?.AppendLine(e.Data); };
             process.BeginOutputReadLine();
@@ -70,8 +72,7 @@ namespace Launcher.Tests
         public void SecondCopyForwardsItsArgumentsToTheFirst()
         {
             string app = App(), game = Folder("game", "Game.exe>war3.exe"), editor = Folder("editor", "Game.exe>worldedit.exe");
-            string socket = Path.Combine(Path.GetTempPath(), "CoreFxPipe_UjAPI_App");
-            File.Delete(socket);
+            string socket = Path.Combine(m_Temp, "CoreFxPipe_UjAPI_App");
             var output = new StringBuilder();
             Process first = Mono(Path.Combine(app, "UjAPILauncher.exe"), "", output);
             try
@@ -97,14 +98,15 @@ namespace Launcher.Tests
         public void StartupArgumentsLaunchTheGameOnceWhenHiddenToTray()
         {
             string app = App(), game = Folder("game", "Game.exe>war3.exe");
-            string socket = Path.Combine(Path.GetTempPath(), "CoreFxPipe_UjAPI_App");
-            File.Delete(socket);
+            string socket = Path.Combine(m_Temp, "CoreFxPipe_UjAPI_App");
             var output = new StringBuilder();
             Process first = Mono(Path.Combine(app, "UjAPILauncher.exe"), $"-ujapi tray -launch -gamepath \"{game}\"", output);
             // The pipe starts after the start's arguments are done
             WaitFor(() => File.Exists(socket), "the first copy's pipe");
             first.Kill();
-            first.WaitForExit();
+            // The game holds the launcher's output open until it stops
+            File.WriteAllText(Path.Combine(game, "stop"), "");
+            Assert.True(first.WaitForExit(30000));
             lock (output)
                 Assert.Single(output.ToString().Split('\n'), line => line.StartsWith("inject"));
         }

@@ -61,10 +61,6 @@ namespace AlveTo.Connector.Features
             _coreVariableResolver = new CustomSlotDataVariableResolver.CoreVariableResolver(this, connectorProxyService);
             _coreVariableResolver.Updated += OnResolversVariablesUpdated;
 
-            // No handler can be attached while the constructor is still running, so this invoke
-            // never reaches anyone.
-            PlayerStateChanged?.Invoke(connectorProxyService.LobbyState.PlayerId, PlayerStateType.Joined);
-
             // Any resolver update sends that player's row again.
             this.Updated += (ISlotVariablesResolver sender, byte playerId) =>
             {
@@ -129,6 +125,9 @@ namespace AlveTo.Connector.Features
                         {
                             resolver.Updated += OnResolversVariablesUpdated;
                         }
+                        // The resolvers made here missed the local player's join, so it is told
+                        // now.
+                        PlayerStateChanged?.Invoke(connectorProxyService.LobbyState.PlayerId, PlayerStateType.Joined);
                         return PacketContinueAction.Skip;
                     }
                     else if (packet.IsType(GpsTypes.CysalixSlotsUpdateTemplates))

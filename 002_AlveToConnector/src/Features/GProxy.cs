@@ -295,7 +295,7 @@ namespace AlveTo.Connector.Features
 					TcpClient newSocket = null;
 					log.Info("Try reconnect . . .");
 					connectorProxyService.LobbyState.SendMessageForLocalPlayer("[GProxy] Try reconnect . . .");
-					if (connectorProxyService.Connector.Settings.SocksOptions != null)
+					if (connectorProxyService.Connector.Settings.SocksOptions?.BotConnectViaSocks == true)
 					{
 						using (var abortConnect = new CancellationTokenSource())
 
@@ -392,6 +392,8 @@ namespace AlveTo.Connector.Features
 							ReconnectKey = reconnectData.ReconnectKey,
 							LastPacket = totalPacketsReceivedFromRemote
 						}.ToPacket());
+						// The proxy releases the dropped remote side only after OnDisconnect returns.
+						SpinWait.SpinUntil(() => !connectorProxyService.HasRemoteSocket, 15_000);
 						connectorProxyService.SetupRemoteSocket(newWarcraftIIISocket, true);
 						log.Info("Connected.");
 						connectorProxyService.LobbyState.SendMessageForLocalPlayer("[GProxy] Connected . . .");

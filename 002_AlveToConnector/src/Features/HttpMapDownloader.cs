@@ -147,7 +147,7 @@ namespace AlveTo.Connector.Features
 				WebResponse response = await webRequest.GetResponseAsync();
 				if (response.ContentLength != -1 && response.ContentLength != httpMapInfo.Size)
 				{
-					throw new IOException($"Unexpected response content length. Expected {response.ContentLength} got {httpMapInfo.Size}");
+					throw new IOException($"Unexpected response content length. Expected {httpMapInfo.Size} got {response.ContentLength}");
 				}
 
 				if (response.ContentType != "application/octet-stream")

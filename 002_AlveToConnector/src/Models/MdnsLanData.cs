@@ -325,7 +325,7 @@ namespace AlveTo.Connector.Models
                 writer.Write(BitConverter.IsLittleEndian ? BitConverter.GetBytes(data.SlotsTotal) : BitConverter.GetBytes(BitIntConverter.ReverseBytes(data.SlotsTotal)));
                 // BitConverter.GetBytes(1) takes an int and gives four bytes; Parse skips these
                 // four bytes.
-                writer.Write(BitConverter.IsLittleEndian ? BitConverter.GetBytes(1) : BitConverter.GetBytes(BitIntConverter.ReverseBytes((ushort)1)));
+                writer.Write(BitConverter.IsLittleEndian ? BitConverter.GetBytes(1) : BitConverter.GetBytes(BitIntConverter.ReverseBytes(1u)));
                 writer.Write(BitConverter.IsLittleEndian ? BitConverter.GetBytes(data.HostPort) : BitConverter.GetBytes(BitIntConverter.ReverseBytes(data.HostPort)));
                 return stream.ToArray();
             }

@@ -31,6 +31,7 @@ namespace AlveTo.Connector.Services
 
         private LanGame lanGame;
         private Guid gameUid = Guid.NewGuid();
+        private int disposed;
 
         private delegate void HandledException(Exception e);
 
@@ -210,7 +211,7 @@ namespace AlveTo.Connector.Services
                 // The first hook that returns something other than Dispose wins and stops the
                 // loop. Later hooks are never asked in that case. A hook that throws keeps the
                 // current action, so a failing hook never blocks disposal.
-                foreach (var item in featureCollections.SortedDisconnectHooks)
+                foreach (var item in featureCollections.SortedDisconnectHooks ?? new List<IDisconnectHook>())
                 {
                     DisconnectContinueAction action = mostImportantAction;
                     try
@@ -315,6 +316,12 @@ namespace AlveTo.Connector.Services
 
         public void Dispose()
         {
+            // Both workers' failures and a feature's disconnect can lead here; only the first call
+            // releases the service.
+            if (System.Threading.Interlocked.Exchange(ref disposed, 1) == 1)
+            {
+                return;
+            }
             log.Trace("Disposing proxy disposed");
             remoteSocketWorker?.Dispose();
             localSocketWorker?.Dispose();
@@ -323,9 +330,8 @@ namespace AlveTo.Connector.Services
             packetsToLocalSocket = null;
             packetsToRemoteSocket = null;
 
-            // This assumes EnabledFeatures was set, either by Start or by a caller. If Dispose
-            // runs before either, enabledFeatures is null at this point.
-            foreach (var item in enabledFeatures)
+            // Before Start or the EnabledFeatures setter there are no features to release.
+            foreach (var item in enabledFeatures ?? new List<IFeature>())
             {
                 if (item is IDisposable disposable)
                 {
@@ -539,8 +545,7 @@ namespace AlveTo.Connector.Services
             {
                 if (isDisposed)
                 {
-                    // The message names RemoteSocketWorker even though this is the local worker.
-                    throw new ObjectDisposedException(typeof(RemoteSocketWorker).ToString());
+                    throw new ObjectDisposedException(typeof(LocalSocketWorker).ToString());
                 }
                 log.Trace("Local socket worker started");
                 readerThread.Start();
@@ -551,7 +556,7 @@ namespace AlveTo.Connector.Services
             {
                 if (isDisposed)
                 {
-                    throw new ObjectDisposedException(typeof(RemoteSocketWorker).ToString());
+                    throw new ObjectDisposedException(typeof(LocalSocketWorker).ToString());
                 }
                 log.Trace("Local socket worker stopped");
                 readerThread.Interrupt();

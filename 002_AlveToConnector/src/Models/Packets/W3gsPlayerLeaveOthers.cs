@@ -25,9 +25,7 @@ namespace AlveTo.Connector.Models.Packets
         {
             BinaryReader stream = new BinaryReader(new MemoryStream(data, false));
             PlayerId = stream.ReadByte();
-            // Read() here takes one byte (or -1 at end of stream), not an int32, so it does not
-            // mirror what Assembly writes.
-            LeftCode = stream.Read();
+            LeftCode = stream.ReadInt32();
         }
 
         public WarcraftIIIPacket ToPacket()

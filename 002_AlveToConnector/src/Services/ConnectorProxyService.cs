@@ -722,8 +722,10 @@ namespace AlveTo.Connector.Services
                 // This way the worker catch blocks see the disposal and stay quiet. The pause
                 // events are not disposed here.
                 isDisposed = true;
-                readerThread?.Interrupt();
-                senderThread?.Interrupt();
+                // A worker thread that disposes its own worker (through a disconnect) is not
+                // interrupted: the pending interrupt would break its next lock wait in Dispose.
+                if (readerThread != System.Threading.Thread.CurrentThread) readerThread?.Interrupt();
+                if (senderThread != System.Threading.Thread.CurrentThread) senderThread?.Interrupt();
                 localSocket?.Dispose();
             }
         }
@@ -909,8 +911,8 @@ namespace AlveTo.Connector.Services
                     return;
                 }
                 isDisposed = true;
-                readerThread?.Interrupt();
-                senderThread?.Interrupt();
+                if (readerThread != System.Threading.Thread.CurrentThread) readerThread?.Interrupt();
+                if (senderThread != System.Threading.Thread.CurrentThread) senderThread?.Interrupt();
                 // The pause events are disposed after the threads are interrupted. A thread still
                 // inside WaitOne at that moment ends in the catch with isDisposed already true.
                 remoteSocket?.Dispose();

@@ -42,7 +42,7 @@ namespace AlveTo.Gui.Services
 
                 if (VariableDebuggerCoreVariables != null)
                 {
-                    foreach (var filtered in VariableDebuggerCoreVariables.Where(f => f.Value is null || !GameLauncher.GameLauncher.AvailableVersions.ContainsKey(f.Key)).ToArray())
+                    foreach (var filtered in VariableDebuggerCoreVariables.Where(f => f.Value is null).ToArray())
                         VariableDebuggerCoreVariables.Remove(filtered.Key);
                 }
 

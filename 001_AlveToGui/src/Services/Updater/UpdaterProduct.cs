@@ -70,7 +70,8 @@ namespace AlveTo.Gui.Services.Updater
                     return;
                 }
 
-                if (downloadTask.IsFaulted)
+                // A refused download (a status other than success) ends as false.
+                if (downloadTask.IsFaulted || !downloadTask.Result)
                 {
                     log.Error(downloadTask.Exception, "Dowbload updates error");
                     this.State = UpdaterProductState.DownloadError;

@@ -624,6 +624,8 @@ namespace Launcher
 
         private void MainMenu_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Mono's NotifyIcon does not join the components that Dispose clears, and a shown one hangs the exit
+            trayIcon.Visible = false;
             if (Server != null)
             {
                 //If it's the last connection connect to it so we can clear it
@@ -696,6 +698,8 @@ namespace Launcher
                 if (m_Settings.LauncherSettings.Get<bool>("IsHideToTray") && FormWindowState.Minimized == WindowState)
                 {
                     TrayMinimise();
+                    // Hidden to the tray: Mono reads WindowState as Normal once the window is hidden
+                    return;
                 }
             }
 

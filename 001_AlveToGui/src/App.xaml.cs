@@ -191,7 +191,12 @@ namespace AlveTo.Gui
             _httpArgsService?.Dispose();
             ConnectorService.Shutdown();
             GameLauncherService?.Dispose();
-            UpdaterService.Dispose();
+            // Disposing the products deletes their temp folders, which belong to the copy that
+            // started: a copy that only forwarded its arguments leaves that copy's downloads.
+            if (_applicationState == ApplicationState.Started)
+            {
+                UpdaterService.Dispose();
+            }
         }
 
         public void RestartConnector()

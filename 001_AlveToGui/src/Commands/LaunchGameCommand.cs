@@ -22,8 +22,11 @@ namespace AlveTo.Gui.Commands {
 
         public LaunchGameCommand() : base() {
             // Queries CanExecute again on each launch-state message, so the bound control follows
-            // the launcher state.
+            // the launcher state, and on each settings update, which may set the default version.
             App.Current.ApplicationMessenger.Register<GameLauncherLaunchStateMessage>(this, (recipient, message) => {
+                OnCanExecutedChanged();
+            });
+            App.Current.ApplicationMessenger.Register<SettingsUpdatedMessage>(this, (recipient, message) => {
                 OnCanExecutedChanged();
             });
         }

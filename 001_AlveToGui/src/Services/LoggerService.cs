@@ -35,7 +35,9 @@ namespace AlveTo.Gui.Services
                     var app = App.Current;
                     if (app == null) return;
 
-                    app.Dispatcher.Invoke(() =>
+                    // Queued, not waited for: this runs under NLog's target lock and this list's
+                    // lock, which a waiting UI thread may need.
+                    app.Dispatcher.BeginInvoke(() =>
                     {
                         _loggerService.LogRecordReceived?.Invoke(_loggerService, new LogRecordReceivedEventArgs(record));
                     });

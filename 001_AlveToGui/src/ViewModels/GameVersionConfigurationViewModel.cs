@@ -86,7 +86,8 @@ namespace AlveTo.Gui.ViewModels
             // The same version always maps to the same desktop file name.
             string DesktopPath = wScriptShell.SpecialFolders["Desktop"] + $"\\Launch Warcraft III {version}.lnk";
             var wScriptShortcut = wScriptShell.CreateShortcut(DesktopPath);
-            wScriptShortcut.TargetPath = System.Reflection.Assembly.GetEntryAssembly().Location;
+            // The program's own exe: on .NET the entry assembly's Location is its .dll.
+            wScriptShortcut.TargetPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
             // The version is URI-escaped and the whole argument quoted, so "1.26 a" becomes
             // "…launchgame?version=1.26%20a".
             wScriptShortcut.Arguments = $"\"{RegisterProtocolService.Protocol}://launchgame?version=" + Uri.EscapeDataString(version) + "\"";

@@ -60,9 +60,10 @@ namespace AlveTo.Gui.ViewModels
 
         /// <summary>
         /// Sections are built in tab order. The first one that throws InvalidSettingsException
-        /// switches to its tab, later sections go unchecked, and nothing is written to the service.
+        /// switches to its tab, later sections go unchecked, nothing is written to the service, and
+        /// false is returned so the window stays open.
         /// </summary>
-        public void ApplySettings()
+        public bool ApplySettings()
         {
             try
             {
@@ -109,11 +110,13 @@ namespace AlveTo.Gui.ViewModels
                 // Cleared only after UpdateSettings returns; if it throws, the window stays marked
                 // as changed.
                 IsChanged = false;
+                return true;
             }
             catch (InvalidSettingsException ex)
             {
                 // Only InvalidSettingsException is caught; any other exception reaches the caller.
                 MessageBox.Show(ex.Message, "Ошибка в заполнении настроек");
+                return false;
             }
         }
     }

@@ -39,16 +39,14 @@ namespace AlveTo.Gui.Windows
         }
 
         /// <summary>
-        /// Any exception from the view model counts as a validation failure: it is shown and false
-        /// is returned. Without a SettingsWindowViewModel context this still returns true.
+        /// A validation failure the view model has shown, or any exception from it (shown here),
+        /// returns false. Without a SettingsWindowViewModel context this still returns true.
         /// </summary>
         private bool ApplySettings()
         {
             try
             {
-                (DataContext as SettingsWindowViewModel)?.ApplySettings();
-
-                return true;
+                return (DataContext as SettingsWindowViewModel)?.ApplySettings() ?? true;
             }
             catch (Exception exception)
             {

@@ -1,6 +1,7 @@
 using AlveTo.Gui.Models;
 using Newtonsoft.Json;
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 
@@ -43,7 +44,8 @@ namespace AlveTo.Gui.Services.Updater
 
             // bat build
 
-            updaterBat.AppendTaskKillBatCommand(Path.GetFileName(Assembly.GetEntryAssembly().Location));
+            // The running exe, not the entry assembly's .dll, is ended and started again.
+            updaterBat.AppendTaskKillBatCommand(Path.GetFileName(Process.GetCurrentProcess().MainModule.FileName));
             updaterBat.CheckLockAndAccess();
             if (updaterBat.IsAnyFileLocked)
             {
@@ -53,7 +55,7 @@ namespace AlveTo.Gui.Services.Updater
                 updaterBat.CommandErrorAsFatal = true;
             }
             updaterBat.AppendUpdateFiles(manifest, srcPath);
-            updaterBat.AppendStartProgramBatCommand(Assembly.GetEntryAssembly().Location);
+            updaterBat.AppendStartProgramBatCommand(Process.GetCurrentProcess().MainModule.FileName);
 
             return updaterBat;
         }

@@ -89,7 +89,7 @@ namespace AlveTo.GameLauncher
                         startInfo.ArgumentList.Add("-opengl");
                 }
 
-                log.Info("Starting {0} for version {1}: {2}", startInfo.FileName, version.Name, string.Join(" ", startInfo.ArgumentList));
+                log.Info($"Starting {startInfo.FileName} for version {version.Name}: {string.Join(" ", startInfo.ArgumentList)}");
                 var process = new Process { StartInfo = startInfo, EnableRaisingEvents = true };
                 process.Exited += (sender, e) => OnExited(process, version);
                 process.Start();
@@ -163,7 +163,7 @@ namespace AlveTo.GameLauncher
                 LaunchedVersion = null;
             }
             process.Dispose();
-            log.Info("Version {0} exited", version.Name);
+            log.Info($"Version {version.Name} exited");
             LaunchedGameStateChanged?.Invoke(version, LaunchState.Shutdown);
         }
 

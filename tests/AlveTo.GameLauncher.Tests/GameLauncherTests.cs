@@ -155,8 +155,17 @@ namespace AlveTo.GameLauncher.Tests
                 UjApiPath = ujApiLauncher,
             };
             CopyGame(gameFolder, "Game.dll", 6401);
-
-            await Launch(version, settings);
+            // The UjAPI Launcher's pipe lives in the temp folder: the copy started here gets its own
+            var temp = Environment.GetEnvironmentVariable("TMPDIR");
+            Environment.SetEnvironmentVariable("TMPDIR", _root);
+            try
+            {
+                await Launch(version, settings);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TMPDIR", temp);
+            }
 
             // the real UjAPILauncher.exe (under Xvfb) read -gamepath, -window and -launch and started the game
             Assert.Equal(new[] { "Warcraft III.exe", gameFolder, "-window" }, await ReadStartLine(gameFolder));

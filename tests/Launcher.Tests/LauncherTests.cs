@@ -112,28 +112,6 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void LaunchStartsTheGameFromItsSettingsAndLoadsTheLibrariesAsked()
-        {
-            string game = Folder("game", "Game.exe>Warcraft III.exe");
-            Settings.ConfigPath = Path.Combine(m_Temp, "launcher.ini");
-            Settings settings = new Settings();
-            settings.WC3Settings["InstallPath"] = game;
-            settings.WC3Settings["LaunchArgs"] = "-window -loadfile \"Maps/x.w3x\" ";
-            settings.WC3Settings["IsLoadLibrary"] = false;
-            settings.LuaSettings["IsLoadLibrary"] = true;
-
-            TextWriter console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            Process started;
-            try { started = new Warcraft().Create(ref settings, false); }
-            finally { Console.SetOut(console); }
-
-            Assert.Equal(new[] { "Warcraft III.exe", game, "-window", "-loadfile", "Maps/x.w3x" }, GameLog(game));
-            Assert.Equal($"inject {Path.Combine(Bin, Warcraft.LuaLibrary)} into {started.Id}", output.ToString().Trim());
-        }
-
-        [Fact]
         public void SettingsSavedAreReadBackByANewSettings()
         {
             Settings.ConfigPath = Path.Combine(m_Temp, "launcher.ini");

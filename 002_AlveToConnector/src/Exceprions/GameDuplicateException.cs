@@ -6,6 +6,8 @@ namespace AlveTo.Connector.Exceprions
     /// <summary>
     /// Derives from InvalidOperationException, so existing handlers for that type also catch it.
     /// The protected constructor supports serialization.
+    /// An InvalidOperationException subtype so callers can catch duplicates separately from other
+    /// invalid operations.
     /// </summary>
     public class GameDuplicateException : InvalidOperationException
     {

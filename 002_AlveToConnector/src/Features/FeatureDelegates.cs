@@ -9,5 +9,8 @@ namespace AlveTo.Connector.Features
     /// </summary>
     public delegate CysalixSlotsInit ClientSlotInitializer(CysalixSlotsInit serverSlotsInit, CustomSlotData customSlotData, ISlotVariablesResolver parentVariablesResolver);
 
+    /// <summary>
+    /// Same shape as the player state events the web resolver listens to.
+    /// </summary>
     public delegate void PlayerStateChange(byte playerId, PlayerStateType state);
 }

@@ -5,6 +5,9 @@ namespace AlveTo.Connector.Models.Enums
     /// </summary>
     public enum ConnectionState
     {
-        Created, Disposed
+        /// <summary>
+        /// Explicit numbers; keep them stable if they are stored or compared.
+        /// </summary>
+        Created = 0, Disposed = 1
     }
 }

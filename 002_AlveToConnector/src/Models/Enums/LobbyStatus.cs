@@ -5,8 +5,11 @@ namespace AlveTo.Connector.Models.Enums
     /// </summary>
     public enum LobbyStatus
     {
-        Lobby,
-        Loading,
-        Game
+        /// <summary>
+        /// Lobby, loading and game phases, numbered in that order.
+        /// </summary>
+        Lobby = 0,
+        Loading = 1,
+        Game = 2
     }
 }

@@ -5,67 +5,68 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
     /// changes the meaning of stored conditions. An unresolved variable makes every operation false
     /// except NotEqual and NotEqualIgnoreCase, which are true. The numeric ones try whole numbers,
     /// then invariant-culture decimals.
+    /// Byte codes for comparison kinds; the values are stored in binary form and must not change.
     /// </summary>
     public enum Operations : byte
     {
         /// <summary>
         /// '==' operator
         /// </summary>
-        Equal,
+        Equal = 0x00,
 
         /// <summary>
         /// String.Equals(match, comparison)
         /// </summary>
-        EqualIgnoreCase,
+        EqualIgnoreCase = 0x01,
 
         /// <summary>
         /// '!=' operator
         /// </summary>
-        NotEqual,
+        NotEqual = 0x02,
 
         /// <summary>
         /// !String.Equals(match, comparison)
         /// </summary>
-        NotEqualIgnoreCase,
+        NotEqualIgnoreCase = 0x03,
 
         /// <summary>
         /// String.Contains(value)
         /// </summary>
-        Contains,
+        Contains = 0x04,
 
         /// <summary>
         /// String.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0
         /// </summary>
-        ContainsIgnoreCase,
+        ContainsIgnoreCase = 0x05,
 
         /// <summary>
         /// Only for numbers
         /// </summary>
-        LessThan,
+        LessThan = 0x06,
 
         /// <summary>
         /// Only for numbers
         /// </summary>
-        LessEqual,
+        LessEqual = 0x07,
 
         /// <summary>
         /// Only for numbers
         /// </summary>
-        GreaterThan,
+        GreaterThan = 0x08,
 
         /// <summary>
         /// Only for numbers
         /// </summary>
-        GreaterEqual,
+        GreaterEqual = 0x09,
 
         /// <summary>
         /// if (VariableNum & ComparisonNum) == ComparisonNum
         /// </summary>
-        BitAndAll,
+        BitAndAll = 0x0A,
 
         /// <summary>
         /// if (VariableNum & ComparisonNum) != 0
         /// </summary>
-        BitAndAny
+        BitAndAny = 0x0B,
     }
 }

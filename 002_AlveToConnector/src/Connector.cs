@@ -8,10 +8,12 @@ using AlveTo.Connector.Services;
 using AlveTo.Connector.Services.Interfaces;
 using DeviceId;
 using Makaretu.Dns;
+using Microsoft.Win32;
 using NLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -38,7 +40,10 @@ namespace AlveTo.Connector
         private readonly UdpClient udpClient = new UdpClient { EnableBroadcast = true };
         private readonly Timer udpTimer;
         private readonly object mdnsLock = new object();
-        private ServiceDiscovery serviceDiscovery;
+        private MulticastService multicastService;
+        // Each mDNS game has a responder of its own on the one multicast service: Unadvertise drops
+        // the service's PTR entries of its responder's whole catalog, which holds that game alone.
+        private readonly Dictionary<MdnsLanGame, ServiceDiscovery> serviceDiscoveries = new Dictionary<MdnsLanGame, ServiceDiscovery>();
 
         public Settings Settings { get; set; }
 
@@ -59,7 +64,7 @@ namespace AlveTo.Connector
         /// </summary>
         public Func<IEnumerable<NetworkInterface>, IEnumerable<NetworkInterface>> MdnsInterfaceFilter { get; set; }
 
-        internal ServiceDiscovery ServiceDiscovery => serviceDiscovery;
+        internal IEnumerable<ServiceDiscovery> ServiceDiscoveries => serviceDiscoveries.Values;
 
         public event RegisteredGameStateChangeDelegate RegisteredGameStateChanged;
 
@@ -114,11 +119,13 @@ namespace AlveTo.Connector
             {
                 lock (mdnsLock)
                 {
-                    if (serviceDiscovery == null)
+                    if (multicastService == null)
                     {
-                        serviceDiscovery = new ServiceDiscovery(new MulticastService(MdnsInterfaceFilter));
-                        serviceDiscovery.Mdns.Start();
+                        multicastService = new MulticastService(MdnsInterfaceFilter);
+                        multicastService.Start();
                     }
+                    var serviceDiscovery = new ServiceDiscovery(multicastService);
+                    serviceDiscoveries.Add(mdnsLanGame, serviceDiscovery);
                     serviceDiscovery.Advertise(mdnsLanGame.ServiceProfile);
                     serviceDiscovery.Announce(mdnsLanGame.ServiceProfile);
                 }
@@ -142,7 +149,11 @@ namespace AlveTo.Connector
             {
                 lock (mdnsLock)
                 {
-                    serviceDiscovery?.Unadvertise(mdnsLanGame.ServiceProfile);
+                    if (serviceDiscoveries.Remove(mdnsLanGame, out var serviceDiscovery))
+                    {
+                        serviceDiscovery.Unadvertise(mdnsLanGame.ServiceProfile);
+                        serviceDiscovery.Dispose();
+                    }
                 }
             }
             log.Info($"Game {lanGame.GameName} unregistered");
@@ -262,7 +273,7 @@ namespace AlveTo.Connector
                     ClientIdValue1 = new DeviceIdBuilder().AddMachineName().AddUserName().ToString(),
                     ClientIdValue2 = new DeviceIdBuilder().AddMacAddress(true, true).ToString(),
                     ClientIdValue3 = new DeviceIdBuilder().AddOsVersion().ToString(),
-                    IsVm = false,
+                    IsVm = IsVirtualMachine(),
                     EnabledFeatures = EnabledFeatures.Aggregate(0u, (mask, f) => mask | f.FeatureFlag)
                 }.ToPacket());
                 reqJoin.HostCounter = lanGame.RemoteHostCounter;
@@ -306,6 +317,34 @@ namespace AlveTo.Connector
             }
         }
 
+        /// <summary>
+        /// Whether this machine is a virtual machine, told by the maker and product name of its
+        /// system: from the registry on Windows, elsewhere from /sys/class/dmi/id.
+        /// </summary>
+        private static bool IsVirtualMachine()
+        {
+            string system;
+            try
+            {
+                if (OperatingSystem.IsWindows())
+                {
+                    using var bios = Registry.LocalMachine.OpenSubKey(@"HARDWARE\DESCRIPTION\System\BIOS");
+                    system = $"{bios?.GetValue("SystemManufacturer")} {bios?.GetValue("SystemProductName")}";
+                }
+                else
+                {
+                    system = File.ReadAllText("/sys/class/dmi/id/sys_vendor") + " " + File.ReadAllText("/sys/class/dmi/id/product_name");
+                }
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Security.SecurityException)
+            {
+                log.Debug(e, "The system's maker is unknown");
+                return false;
+            }
+            return new[] { "VMware", "VirtualBox", "QEMU", "KVM", "Xen", "Virtual Machine", "Parallels", "Bochs" }
+                .Any(name => system.Contains(name, StringComparison.OrdinalIgnoreCase));
+        }
+
         private async Task<TcpClient> ConnectRemote(LanGame lanGame)
         {
             var socks = Settings.SocksOptions;
@@ -337,15 +376,16 @@ namespace AlveTo.Connector
             udpClient.Dispose();
             lock (mdnsLock)
             {
-                if (serviceDiscovery != null)
+                if (multicastService != null)
                 {
-                    foreach (var lanGame in games.Values.OfType<MdnsLanGame>())
+                    foreach (var (lanGame, serviceDiscovery) in serviceDiscoveries)
                     {
                         serviceDiscovery.Unadvertise(lanGame.ServiceProfile);
+                        serviceDiscovery.Dispose();
                     }
-                    serviceDiscovery.Mdns.Stop();
-                    serviceDiscovery.Dispose();
-                    serviceDiscovery = null;
+                    serviceDiscoveries.Clear();
+                    multicastService.Stop();
+                    multicastService = null;
                 }
             }
             foreach (var connection in GetConnections())

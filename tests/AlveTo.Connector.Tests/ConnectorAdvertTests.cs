@@ -65,7 +65,7 @@ namespace AlveTo.Connector.Tests
         }
 
         [Fact]
-        public void MdnsGameIsAnsweredOnLoopback()
+        public void MdnsGameIsAnsweredOnLoopbackWhileAnotherIsUnregistered()
         {
             // Makaretu uses loopback only when no other interface is up (a network namespace, see
             // the README); elsewhere nothing is sent and the responder is asked in-process.
@@ -74,7 +74,11 @@ namespace AlveTo.Connector.Tests
             Func<IEnumerable<NetworkInterface>, IEnumerable<NetworkInterface>> loopback =
                 nics => nics.Where(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback);
             using var connector = new Connector(new Settings { HostPort = 0 }) { MdnsInterfaceFilter = loopback };
+            var goneGame = TestClient.Game(6200, 3, 4, "1.33", broadcast: false);
+            goneGame.GameName = "Gone game";
+            var gone = (MdnsLanGame)connector.RegisterGame(goneGame);
             var lanGame = (MdnsLanGame)connector.RegisterGame(TestClient.Game(6200, 1, 2, "1.33", broadcast: false));
+            connector.UnregisterGame(gone.GameId);
             var query = new Message { Questions = { new Question { Name = "_blizzard._udp.local", Type = DnsType.PTR } } };
 
             Message answer = null;
@@ -96,12 +100,13 @@ namespace AlveTo.Connector.Tests
             }
             else
             {
-                answer = connector.ServiceDiscovery.NameServer.ResolveAsync(query).Result;
+                answer = connector.ServiceDiscoveries.Single().NameServer.ResolveAsync(query).Result;
             }
 
             Assert.NotNull(answer);
             var records = answer.Answers.Concat(answer.AdditionalRecords).ToList();
             Assert.Contains(records, r => r is PTRRecord ptr && ptr.DomainName == lanGame.ServiceProfile.FullyQualifiedName);
+            Assert.DoesNotContain(records, r => r is PTRRecord ptr && ptr.DomainName == gone.ServiceProfile.FullyQualifiedName);
             Assert.Contains(records, r => r is SRVRecord srv && srv.Port == connector.HostPort);
             var data = records.OfType<UnknownRecord>().Single(r => r.Type == (DnsType)66).Data;
             Assert.Equal(lanGame.ServiceProfile.Resources.OfType<UnknownRecord>().Single().Data, data);

@@ -137,6 +137,36 @@ namespace AlveTo.Connector.Tests
                 reconnectListener.Stop();
             }
         }
+
+        [Fact]
+        public void ClientLeaveInGameReachesServerAndIsNotReportedAsLost()
+        {
+            using var server = new ScriptedGameServer();
+            var reconnectListener = new TcpListener(IPAddress.Loopback, 0);
+            using var connector = new Connector(new Settings { HostPort = 0 });
+            connector.EnabledFeatures.Add(new GProxyFactory());
+            // The leave races the end of the connection: some rounds catch a lost one
+            for (int round = 0; round < 12; round++)
+            {
+                // The countdown unregisters the game
+                var lanGame = connector.RegisterGame(TestClient.Game(server.Port, 111, 222));
+                using var client = TestClient.Join(connector, lanGame.LocalHostCounter, lanGame.LocalEntryKey);
+                using var remote = StartGame(server, reconnectListener, client);
+                client.WritePacket(new W3gsLeaveGame { Reason = 8 }.ToPacket());
+                WarcraftIIIPacket packet;
+                var sent = new System.Collections.Generic.List<WarcraftIIIPacket>();
+                while ((packet = remote.ReadPacket()) != null)
+                {
+                    if (packet.HeaderConstant == HeaderConstants.W3Gs)
+                    {
+                        sent.Add(packet);
+                    }
+                }
+                var leave = Assert.Single(sent);
+                Assert.True(leave.IsType(W3GsTypes.LeaveGame));
+                Assert.Equal(8u, BitConverter.ToUInt32(leave.Paylaod));
+            }
+        }
     
         [Fact]
         public void ClientDroppedInGameIsReportedToServerAsLost()

@@ -23,6 +23,8 @@ namespace AlveTo.Connector.Services
 
         private BlockingCollection<PacketInfo> packetsToLocalSocket = new BlockingCollection<PacketInfo>(new ConcurrentQueue<PacketInfo>());
         private BlockingCollection<PacketInfo> packetsToRemoteSocket = new BlockingCollection<PacketInfo>(new ConcurrentQueue<PacketInfo>());
+        // Packets queued for the remote socket that are not handled yet
+        private int remotePacketsPending;
         private LobbyState lobbyState;
 
         // Services
@@ -273,6 +275,7 @@ namespace AlveTo.Connector.Services
                             while (packetsToRemoteSocket.TryTake(out PacketInfo info))
                             {
                                 ProcessIncomingPacket(Source.Local, HandlerType.PreSend, info.Packet, info.Source);
+                                System.Threading.Interlocked.Decrement(ref remotePacketsPending);
                             }
                         }
                     }
@@ -386,7 +389,17 @@ namespace AlveTo.Connector.Services
                 ProcessIncomingPacket(Source.Local, HandlerType.PreSend, packet, source);
                 return;
             }
+            System.Threading.Interlocked.Increment(ref remotePacketsPending);
             packetsToRemoteSocket.Add(new PacketInfo { Packet = packet, Source = source });
+        }
+
+        /// <summary>
+        /// Waits, at most five seconds, until every packet queued for the remote socket is handled,
+        /// or the remote side or the service is gone.
+        /// </summary>
+        internal void WaitRemoteSocketPackets()
+        {
+            System.Threading.SpinWait.SpinUntil(() => System.Threading.Volatile.Read(ref remotePacketsPending) == 0 || remoteSocketWorker == null || disposed == 1, 5000);
         }
 
         /// <summary>
@@ -631,13 +644,15 @@ namespace AlveTo.Connector.Services
                                     connectorProxyService.QueueRemoteSocketPacket(packet, typeof(WarcraftIIISocket));
                                 }
 
-                                // The leave request is forwarded first and only then ends the
-                                // reader. That way the remote server still receives it before the
-                                // local side is reported as disconnected.
+                                // The leave request is forwarded first, and the reader ends
+                                // only once the remote sender has handled it. That way the remote
+                                // server receives it, and features see it, before the local side
+                                // is reported as disconnected.
                                 if (packet.HeaderConstant == HeaderConstants.W3Gs)
                                 {
                                     if (packet.IsType(W3GsTypes.LeaveGame))
                                     {
+                                        connectorProxyService.WaitRemoteSocketPackets();
                                         throw new ClientLeaveException("Client request disconnect");
                                     }
                                 }
@@ -801,6 +816,7 @@ namespace AlveTo.Connector.Services
                                     // header.
                                     SendToSocket(info.Packet);
                                 }
+                                System.Threading.Interlocked.Decrement(ref connectorProxyService.remotePacketsPending);
                             }
                             else
                             {

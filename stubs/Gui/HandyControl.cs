@@ -1,7 +1,7 @@
-// Stand-in for the HandyControl package (not served here): only the members the GUI uses,
-// each doing the plain WPF work it can. Used when the GUI is built off Windows.
+// Stand-in for the HandyControls package (the HandyControl fork with the HandyControl.Themes types;
+// not served here): only the members the GUI uses, in that package's form, each doing the plain WPF
+// work it can. Used when the GUI is built off Windows.
 using System;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
@@ -68,11 +68,11 @@ namespace HandyControl.Tools
     {
         public static ConfigHelper Instance { get; } = new ConfigHelper();
 
-        public CultureInfo Lang { get; private set; }
+        public XmlLanguage Lang { get; set; }
 
         public void SetLang(string lang)
         {
-            Lang = new CultureInfo(lang);
+            Lang = XmlLanguage.GetLanguage(lang);
         }
     }
 

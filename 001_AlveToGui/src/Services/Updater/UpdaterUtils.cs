@@ -8,7 +8,11 @@ namespace AlveTo.Gui.Services.Updater
 {
     class UpdaterUtils
     {
-        static string _checkEndpoint = Utils.getOSInfo().StartsWith("Windows 7")
+        // The setting ALVETO_UPDATE_SERVER (e.g. http://127.0.0.1:8080) points the check and the download at
+        // another server, such as the stand-in in stubs/ReleaseServer
+        static string _checkEndpoint = Environment.GetEnvironmentVariable("ALVETO_UPDATE_SERVER") is string server
+            ? server.TrimEnd('/') + "/v1/updates/archive"
+            : Utils.getOSInfo().StartsWith("Windows 7")
             ? "http://api.updates.example/v1/updates/archive"
             : "https://api.updates.example/v1/updates/archive";
 

@@ -26,8 +26,8 @@ namespace AlveTo.Gui.ViewModels.CustomSlots {
     internal class DebuggerViewModel : ReactiveObject, IDisposable {
         private AbstractVariableProcessor _abstractVariableProcessor;
         /// <summary>
-        /// True only for the processor-taking constructor. Dispose disposes the processor only in
-        /// that case.
+        /// True only for the processor-taking constructor: that processor is the live connection's,
+        /// so Dispose leaves it alone and disposes only the processor this view model created.
         /// </summary>
         private bool _external;
 
@@ -238,7 +238,7 @@ namespace AlveTo.Gui.ViewModels.CustomSlots {
             _abstractVariableProcessor.PlayerStateChanged -= VariableProcessor_PlayerStateChanged;
             _abstractVariableProcessor.Updated -= VariableProcessor_Updated;
 
-            if (_external) {
+            if (!_external) {
                 (_abstractVariableProcessor as IDisposable)?.Dispose();
             }
         }

@@ -809,14 +809,20 @@ namespace AlveTo.Connector.Services
                             // the socket when TryTake returns false.
                             if (connectorProxyService.packetsToRemoteSocket.TryTake(out PacketInfo info, System.Threading.Timeout.Infinite))
                             {
-                                if (connectorProxyService.ProcessIncomingPacket(Source.Local, HandlerType.PreSend, info.Packet, info.Source) == false)
+                                try
                                 {
-                                    // Unlike the local sender, every packet that passes the
-                                    // handlers is written to the remote socket, whatever its
-                                    // header.
-                                    SendToSocket(info.Packet);
+                                    if (connectorProxyService.ProcessIncomingPacket(Source.Local, HandlerType.PreSend, info.Packet, info.Source) == false)
+                                    {
+                                        // Unlike the local sender, every packet that passes the
+                                        // handlers is written to the remote socket, whatever its
+                                        // header.
+                                        SendToSocket(info.Packet);
+                                    }
                                 }
-                                System.Threading.Interlocked.Decrement(ref connectorProxyService.remotePacketsPending);
+                                finally
+                                {
+                                    System.Threading.Interlocked.Decrement(ref connectorProxyService.remotePacketsPending);
+                                }
                             }
                             else
                             {

@@ -78,7 +78,7 @@ namespace AlveTo.Gui.Services.Updater
             result.AppendDeleteFolderBatCommand(TempPath);
             string uninstallBatPath = Path.Combine(App.Current.UpdaterService.TempPath, ProductId + "-uninstall.bat");
             File.WriteAllText(uninstallBatPath, result.ToString(), Encoding.GetEncoding(866));
-            var result2 = Utils.RunProcess("cmd", new string[] { "/C", uninstallBatPath }, result.IsAnyFileLocked || result.IsAnyFileElevationRequired);
+            using var result2 = Utils.RunProcess("cmd", new string[] { "/C", uninstallBatPath }, result.IsAnyFileLocked || result.IsAnyFileElevationRequired);
             result2.WaitForExit();
             if (result2.ExitCode == 0)
             {

@@ -48,7 +48,7 @@ namespace AlveTo.Gui.Services.Updater
 
         public void AppendDeleteFileBatCommand(string folder)
         {
-            AppendCommandLine("RD /S /Q \""  + folder + "\"");
+            AppendCommandLine("del /Q \""  + folder + "\"");
         }
 
         public void AppendTaskKillBatCommand(string processName)

@@ -34,14 +34,16 @@ namespace AlveTo.Gui.Services.Updater
 
         public void AppendUpdateFiles(UpdaterManifest manifest, string srcPath)
         {
+            var homeFolder = Path.GetFullPath(_applicationHome).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var srcFolder = Path.GetFullPath(srcPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var change in manifest.changes)
             {
                 var dest = change.Key.Replace('/', '\\');
                 var src = change.Value?.Replace('/', '\\');
-                // Полностью запрещаем относительные пути внутрь
-                if (dest.Contains(@"\..\"))
+                // Полностью запрещаем пути вне папки приложения и вне папки архива ("..", корневые пути)
+                if (!Path.GetFullPath(Path.Combine(_applicationHome, dest)).StartsWith(homeFolder, StringComparison.OrdinalIgnoreCase))
                     continue;
-                if(src != null && src.Contains(@"\..\"))
+                if(src != null && !Path.GetFullPath(Path.Combine(srcPath, src)).StartsWith(srcFolder, StringComparison.OrdinalIgnoreCase))
                     continue;
 
                 TestLockAndAccess(Path.Combine(_applicationHome, dest));

@@ -47,7 +47,9 @@ namespace AlveTo.Gui.Services.Updater
 
             var downloadTask = UpdaterUtils.DownloadUpdate(CurrentVersion, ProductId, "main", UpdateArchivePath, (long totalRead, long expectingBytes) =>
             {
-                this.DownloadPercent = (int)(((double)totalRead / expectingBytes) * 100);
+                // Without a content length (-1) the percent is not known
+                if (expectingBytes > 0)
+                    this.DownloadPercent = (int)(((double)totalRead / expectingBytes) * 100);
             }, (string actualVersion) =>
             {
                 this.ActualVersion = actualVersion;

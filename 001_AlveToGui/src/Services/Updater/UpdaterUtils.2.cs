@@ -22,7 +22,7 @@ namespace AlveTo.Gui.Services.Updater
                 {
                     webRequest.Abort();
                 });
-                var response = (HttpWebResponse)webRequest.GetResponse();
+                using var response = (HttpWebResponse)webRequest.GetResponse();
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     return new Tuple<string, string>(product, response.Headers.Get("X-Actual-Version"));
@@ -51,28 +51,37 @@ namespace AlveTo.Gui.Services.Updater
                     catch (Exception)
                     { }
                 });
-                var response = (HttpWebResponse)webRequest.GetResponse();
-                versionCallback?.Invoke(response.Headers.Get("X-Actual-Version"));
-                if (response.StatusCode == HttpStatusCode.OK)
+                try
                 {
-                    var data = webRequest.GetResponse().GetResponseStream();
-                    using (var fStream = File.Create(targetPath))
+                    using var response = (HttpWebResponse)webRequest.GetResponse();
+                    versionCallback?.Invoke(response.Headers.Get("X-Actual-Version"));
+                    if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        byte[] buffer = new byte[1500];
-                        int totalRead = 0;
-                        while (true)
+                        using var data = webRequest.GetResponse().GetResponseStream();
+                        // Shared for delete, so a cancel can remove the partial file while it is open
+                        using (var fStream = new FileStream(targetPath, FileMode.Create, FileAccess.Write, FileShare.Delete))
                         {
-                            int len = data.Read(buffer, 0, buffer.Length);
-                            totalRead += len;
-                            progressCallback?.Invoke(totalRead, response.ContentLength);
-                            if (len == 0) break;
-                            fStream.Write(buffer, 0, len);
+                            byte[] buffer = new byte[1500];
+                            int totalRead = 0;
+                            while (true)
+                            {
+                                int len = data.Read(buffer, 0, buffer.Length);
+                                totalRead += len;
+                                progressCallback?.Invoke(totalRead, response.ContentLength);
+                                if (len == 0) break;
+                                fStream.Write(buffer, 0, len);
+                            }
                         }
+                        return true;
                     }
-                    return true;
+                    return false;
                 }
-                return false;
-            });
+                // The aborted request fails; the task ends as cancelled, not as an error
+                catch (Exception) when (cancellationToken.IsCancellationRequested)
+                {
+                    throw new OperationCanceledException(cancellationToken);
+                }
+            }, cancellationToken);
         }
     }
 }

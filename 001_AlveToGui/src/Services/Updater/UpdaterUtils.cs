@@ -52,13 +52,16 @@ namespace AlveTo.Gui.Services.Updater
                 using var httpClient = new HttpClient(httpClientHandler) { Timeout = TimeSpan.FromMilliseconds(10000) };
                 using var response = await httpClient.GetAsync(_checkEndpoint + $"?currentVersion={currentVersion}&channel={channel}&product={product}", HttpCompletionOption.ResponseHeadersRead, cancellationToken);
 
-                versionCallback?.Invoke(response.Headers.GetValues("X-Actual-Version")?.FirstOrDefault());
+                // An error answer may come without the version header
+                if (response.Headers.TryGetValues("X-Actual-Version", out var actualVersions))
+                    versionCallback?.Invoke(actualVersions.FirstOrDefault());
 
                 if (!response.IsSuccessStatusCode)
                     return false;
 
                 using var responseData = await response.Content.ReadAsStreamAsync();
-                using var fileStream = System.IO.File.Create(targetPath);
+                // Shared for delete, so a cancel can remove the partial file while it is open
+                using var fileStream = new System.IO.FileStream(targetPath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Delete);
                 byte[] buffer = new byte[1500];
 
                 int totalRead = 0;

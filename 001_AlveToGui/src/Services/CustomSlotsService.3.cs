@@ -190,7 +190,7 @@ namespace AlveTo.Gui.Services
 
             /// <summary>
             /// Allowed only once. The array is cloned so later changes to the caller's array do not
-            /// alter lookup order; Dispose undoes the subscriptions made here.
+            /// alter lookup order; Dispose undoes the subscriptions made here and disposes the resolvers.
             /// </summary>
             public void SetResolvers(ISlotVariablesResolver[] slotVariablesResolvers)
             {
@@ -284,6 +284,8 @@ namespace AlveTo.Gui.Services
                 foreach (var resolver in _resolvers)
                 {
                     resolver.Updated -= OnResolversVariablesUpdated;
+                    // The resolvers are made for this processor alone (the debugger's web resolvers)
+                    (resolver as IDisposable)?.Dispose();
                 }
             }
         }

@@ -205,6 +205,8 @@ namespace AlveTo.Gui.Services
                 foreach (var slotVariablesResolver in _resolvers)
                 {
                     slotVariablesResolver.Updated -= OnResolversVariablesUpdated;
+                    // The resolvers are made for this processor alone (the debugger's web resolvers)
+                    (slotVariablesResolver as IDisposable)?.Dispose();
                 }
             }
         }

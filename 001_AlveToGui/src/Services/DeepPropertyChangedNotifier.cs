@@ -31,6 +31,8 @@ namespace AlveTo.Gui.Services
                 if (info.GetMethod.IsPrivate) continue;
                 object currentObject = info.GetValue(this);
                 SubscribeToChildObject(currentObject);
+                if (currentObject != null)
+                    currentListeners[info.Name] = currentObject;
             }
         }
 
@@ -49,6 +51,8 @@ namespace AlveTo.Gui.Services
                 PropertyInfo info = GetType().GetProperty(e.PropertyName);
                 object newObject = info?.GetValue(this);
                 SubscribeToChildObject(newObject);
+                if (newObject != null)
+                    currentListeners[e.PropertyName] = newObject;
             }
 
             DeepPropertyChanged?.Invoke(this, new PropertyChangedEventArgs(e.PropertyName));
@@ -134,8 +138,10 @@ namespace AlveTo.Gui.Services
 
             if(value is IList list)
             {
-                var genericType = value.GetType().GetGenericArguments()[0];
-                if (!typeof(DeepPropertyChangedNotifier).IsAssignableFrom(genericType)) return false;
+                // The item type of the IList<T> it implements; a type derived from a closed generic
+                // collection has no generic arguments of its own
+                var genericType = value.GetType().GetInterface(typeof(IList<>).Name)?.GetGenericArguments()[0];
+                if (genericType == null || !typeof(DeepPropertyChangedNotifier).IsAssignableFrom(genericType)) return false;
 
                 foreach (var x in list)
                     castResult.Add((DeepPropertyChangedNotifier)x);

@@ -29,9 +29,10 @@ namespace AlveTo.Gui.Services
                 Footer = '[' + App.VersionId + "] " + Environment.OSVersion.ToString() + '\n'
             };
 
-            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Info, fileTarget, "Gui.*");
-            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Info, fileTarget, "Connector.*");
-            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Info, fileTarget, "GameLauncher.*");
+            // Class loggers are named by their namespaces (AlveTo.Gui..., AlveTo.Connector..., AlveTo.GameLauncher...)
+            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Fatal, fileTarget, "AlveTo.Gui.*");
+            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Fatal, fileTarget, "AlveTo.Connector.*");
+            config.AddRule(App.Current.SettingsService.GeneralConfigurationModel.VerboseLogs ? LogLevel.Trace : LogLevel.Debug, LogLevel.Fatal, fileTarget, "AlveTo.GameLauncher.*");
 
             LogManager.Configuration = config;
         }

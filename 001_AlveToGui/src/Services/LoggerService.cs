@@ -27,7 +27,7 @@ namespace AlveTo.Gui.Services
                 {
                     record = new LoggerRecord(logEvent.Level, logMessage);
 
-                    if (_loggerService._recentRecords.Count > _loggerService.MaxRecords)
+                    if (_loggerService._recentRecords.Count >= _loggerService.MaxRecords)
                         _loggerService._recentRecords.RemoveAt(0);
 
                     _loggerService._recentRecords.Add(record);

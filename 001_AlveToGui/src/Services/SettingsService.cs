@@ -52,6 +52,8 @@ namespace AlveTo.Gui.Services
 
         public Dictionary<string, string> VariableDebuggerCoreVariables { get; set; }
 
+        public HashSet<string> OneTimeRunScript { get; set; }
+
         public GeneralConfigurationModel GeneralConfigurationModel { get; set; }
 
         public GameLauncherConfigurationModel GameLauncherConfiguration{ get; set; }
@@ -81,6 +83,7 @@ namespace AlveTo.Gui.Services
             GameLauncherConfiguration = settings.GameLauncherConfigurationModel ?? new GameLauncherConfigurationModel();
             CustomSlotsDataConfigurationModel = settings.CustomSlotsDataConfigurationModel ?? new CustomSlotsDataConfigurationModel();
             VariableDebuggerCoreVariables = settings.VariableDebuggerCoreVariables ?? new Dictionary<string, string>();
+            OneTimeRunScript = settings.OneTimeRunScript ?? new HashSet<string>();
         }
 
 
@@ -91,7 +94,8 @@ namespace AlveTo.Gui.Services
                 GeneralConfigurationModel = this.GeneralConfigurationModel,
                 GameLauncherConfigurationModel = this.GameLauncherConfiguration,
                 VariableDebuggerCoreVariables = this.VariableDebuggerCoreVariables,
-                CustomSlotsDataConfigurationModel = this.CustomSlotsDataConfigurationModel
+                CustomSlotsDataConfigurationModel = this.CustomSlotsDataConfigurationModel,
+                OneTimeRunScript = this.OneTimeRunScript
             };
 
             File.WriteAllText(path, JsonConvert.SerializeObject(data, jsonSettings));

@@ -86,6 +86,7 @@ namespace AlveTo.Gui.Styles
 
             var Resources = new ResourceDictionary();
             Resources.Add("LightDangerColor", Color.FromRgb(255,255,1));
+            MergedDictionaries.Add(Resources);
         }
 
         private void Current_SystemThemeChanged(object sender, HandyControl.Data.FunctionEventArgs<ThemeManager.SystemTheme> e)

@@ -28,7 +28,7 @@ namespace AlveTo.Gui.Styles
 
         public CustomTheme()
         {
-            if (current != null)
+            if (current == null)
                 current = this;
 
             InitializeComponent();

@@ -153,9 +153,9 @@ namespace AlveTo.Gui.ViewModels
         {
             GameVersionConfigurationViewModel configurationViewModel = sender as GameVersionConfigurationViewModel;
             // Toggling is inferred from membership: a version missing from the list is added and
-            // one already in it is removed. Toggling a custom version the first time therefore
-            // adds it, even though loading excluded it.
-            if (e.PropertyName == nameof(GameVersionConfigurationViewModel.IsPatchEnabled))
+            // one already in it is removed. Custom versions are left out, as when loading, so they
+            // never join the list.
+            if (e.PropertyName == nameof(GameVersionConfigurationViewModel.IsPatchEnabled) && !configurationViewModel.IsCustomVersion)
             {
                 if (!EnabledVersions.Contains(configurationViewModel.Version))
                 {

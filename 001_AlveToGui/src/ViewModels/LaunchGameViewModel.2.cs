@@ -43,9 +43,8 @@ namespace AlveTo.Gui.ViewModels
             {
                 foreach (var item in settingsService.GameLauncherConfiguration.VersionsConfig)
                 {
-                    // The Custom check looks at the default version, not the current item, so a
-                    // custom default hides every entry.
-                    if (item.Value.IsEnabled && !gameLauncherService.Versions[settingsService.GameLauncherConfiguration.DefaultVersion].Custom)
+                    // Custom versions are not listed.
+                    if (item.Value.IsEnabled && !gameLauncherService.Versions[item.Key].Custom)
                     {
                         AvailableLaunchVersions.Add(new LaunchGameItemViewModel(LaunchGameCommand, item.Key));
                     }

@@ -142,7 +142,7 @@ public class UpdaterWindowViewModel : ReactiveObject, IDisposable
             {
                 if (App.Current.UpdaterService.UninstallProduct(_product))
                 {
-                    MessageBox.Show(Lang.UpdaterWindowDeleteSuccessCaption, Lang.UpdaterWindowUpdateTitle);
+                    MessageBox.Show(Lang.UpdaterWindowDeleteSuccessCaption, Lang.UpdaterWindowDeleteTitle);
                 }
             }
         }

@@ -17,8 +17,9 @@ namespace AlveTo.Gui.ViewModels.CustomSlots {
 
         public string Prefix {
             get => _prefix;
-            // Upper-casing makes "abc" and "ABC" the same prefix for the duplicate check.
-            set => this.RaiseAndSetIfChanged(ref _prefix, value.ToUpper());
+            // Upper-casing makes "abc" and "ABC" the same prefix for the duplicate check; a saved
+            // source may have no prefix (null), which the preset's check reports.
+            set => this.RaiseAndSetIfChanged(ref _prefix, value?.ToUpper());
         }
     }
 }

@@ -90,6 +90,36 @@ namespace AlveTo.Connector.Tests
         }
 
         [Fact]
+        public void SlotTemplateWithEmptyPlaceholderKeepsItAndFillsTheRest()
+        {
+            using var server = new ScriptedGameServer();
+            using var connector = new Connector(new Settings { HostPort = 0 });
+            connector.EnabledFeatures.Add(new CustomSlotDataFactory(null));
+            var lanGame = connector.RegisterGame(TestClient.Game(server.Port, 111, 222));
+            using var client = TestClient.Join(connector, lanGame.LocalHostCounter, lanGame.LocalEntryKey);
+            using var remote = server.AcceptJoin();
+            client.WritePacket(new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.CysalixPluginData, new byte[] { 0 }));
+            ScriptedGameServer.Read(remote, HeaderConstants.W3Gs, (byte)W3GsTypes.CysalixPluginData);
+
+            var init = new CysalixSlotsInit
+            {
+                EnableUserTemplate = false,
+                UndefinedValue = "?",
+                TemplateHolder = new TemplateHolder { LoadCounter = "", PlayerName = "${} ${CORE_PLAYER_NAME}", Race = "", Team = "", Handicap = "" },
+                DefaultTemplateHolder = new TemplateHolder { LoadCounter = "", PlayerName = "", Race = "", Team = "", Handicap = "" },
+                Resolvers = new ISlotVariablesResolver[0]
+            };
+            ScriptedGameServer.Send(remote, HeaderConstants.Gps, (byte)GpsTypes.CysalixSlotsInit, init.Assembly());
+            // A slot info redraws the rows with the template.
+            ScriptedGameServer.Send(remote, HeaderConstants.W3Gs, (byte)W3GsTypes.SlotInfo,
+                BitConverter.GetBytes((ushort)ScriptedGameServer.Slots.Length), ScriptedGameServer.Slots);
+
+            var cells = new Dictionary<(byte, byte), string>();
+            ReadCellsUntil(client, cells, () => cells.ContainsKey((2, 1)));
+            Assert.Equal("${} Tester", cells[(2, 1)]);
+        }
+
+        [Fact]
         public void ConditionFromServerBytesPicksFirstOperationThatHoldsElseDefault()
         {
             // default\0, count, then per operation: name\0, operation byte, value\0, result\0

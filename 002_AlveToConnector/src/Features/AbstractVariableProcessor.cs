@@ -24,9 +24,10 @@ namespace AlveTo.Connector.Features
             {
                 return this.DefaultValue;
             }
-            // Each pass searches again from the start, because Replace changes every copy of the
-            // placeholder at once.
-            for (int pos = template.IndexOf("${", StringComparison.Ordinal); pos != -1; pos = template.IndexOf("${", StringComparison.Ordinal))
+            // Each pass searches again from the start, or from after the last empty "${}", because
+            // Replace changes every copy of the placeholder at once.
+            int from = 0;
+            for (int pos = template.IndexOf("${", from, StringComparison.Ordinal); pos != -1; pos = template.IndexOf("${", from, StringComparison.Ordinal))
             {
                 int end = template.IndexOf('}', pos);
                 if (end == -1)
@@ -36,13 +37,16 @@ namespace AlveTo.Connector.Features
                 // With "Hi ${NAME}!", pos is 3 and end is 9, so varName is "NAME" (length 9-3-2 =
                 // 4).
                 string varName = template.Substring(pos + 2, end - pos - 2);
-                // An empty "${}" is never replaced, so the same spot is found again on the next
-                // pass and the loop does not end.
+                // An empty "${}" is never replaced; the next pass searches after it.
                 if (varName.Length > 0)
                 {
                     string value = this.ResolveVariable(playerId, varName);
                     // A value that itself contains "${...}" is expanded again on a later pass.
                     template = template.Replace("${" + varName +"}", value == null ? this.DefaultValue : value);
+                }
+                else
+                {
+                    from = end;
                 }
             }
             return template;

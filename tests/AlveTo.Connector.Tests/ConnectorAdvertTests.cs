@@ -49,6 +49,8 @@ namespace AlveTo.Connector.Tests
             Assert.Equal(connector.HostPort, advert.HostPort);
             Assert.Equal("[1.26] Test game 1.26", advert.GameName);
             Assert.Equal("Maps\\Test.w3x", advert.MapPath);
+            // The uptime field counts seconds since the game was created, which is just now.
+            Assert.InRange(advert.UpTime, 0u, 60u);
             Assert.DoesNotContain(seen, g => g.EntryKey == hidden.LocalEntryKey);
 
             Assert.Same(shown, connector.UnregisterGame(shown.GameId));

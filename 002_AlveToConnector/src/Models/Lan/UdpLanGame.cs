@@ -14,12 +14,12 @@ namespace AlveTo.Connector.Models.Lan
         public UdpLanGame(IncomingConnectorGame incomingGame, uint localHostCounter, uint localEntryKey, ushort hostPort) : base(incomingGame, localHostCounter, localEntryKey)
         {
             // Shown name is prefixed with the version, e.g. "[1.26] Game"; all slots are shown as
-            // open.
+            // open. The uptime is the seconds since the game was created, so it is 0 here.
             var lanData = new W3gsGameInfo()
             {
                 MapGameType = incomingGame.MapGameType,
                 GameName = "[" + incomingGame.GameVersion + "] " + incomingGame.GameName,
-                UpTime = (uint)DateTimeOffset.Now.ToUnixTimeSeconds(),
+                UpTime = 0,
                 SlotsTotal = incomingGame.MaxPlayers,
                 SlotsOpen = incomingGame.MaxPlayers,
                 HostPort = hostPort,

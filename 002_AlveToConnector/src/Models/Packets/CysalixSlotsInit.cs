@@ -51,27 +51,28 @@ namespace AlveTo.Connector.Models.Packets
             writer.Write((byte) 0);
 
             // Both template holders are written field by field in the fixed order LoadCounter,
-            // PlayerName, Race, Team, Handicap; Parse depends on that order.
-            writer.Write(enc.GetBytes(TemplateHolder.LoadCounter));
+            // PlayerName, Race, Team, Handicap; Parse depends on that order. A field that is not
+            // set (null) goes out empty, as Parse reads it.
+            writer.Write(enc.GetBytes(TemplateHolder.LoadCounter ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(TemplateHolder.PlayerName));
+            writer.Write(enc.GetBytes(TemplateHolder.PlayerName ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(TemplateHolder.Race));
+            writer.Write(enc.GetBytes(TemplateHolder.Race ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(TemplateHolder.Team));
+            writer.Write(enc.GetBytes(TemplateHolder.Team ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(TemplateHolder.Handicap));
+            writer.Write(enc.GetBytes(TemplateHolder.Handicap ?? ""));
             writer.Write((byte) 0);
 
-            writer.Write(enc.GetBytes(DefaultTemplateHolder.LoadCounter));
+            writer.Write(enc.GetBytes(DefaultTemplateHolder.LoadCounter ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(DefaultTemplateHolder.PlayerName));
+            writer.Write(enc.GetBytes(DefaultTemplateHolder.PlayerName ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(DefaultTemplateHolder.Race));
+            writer.Write(enc.GetBytes(DefaultTemplateHolder.Race ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(DefaultTemplateHolder.Team));
+            writer.Write(enc.GetBytes(DefaultTemplateHolder.Team ?? ""));
             writer.Write((byte) 0);
-            writer.Write(enc.GetBytes(DefaultTemplateHolder.Handicap));
+            writer.Write(enc.GetBytes(DefaultTemplateHolder.Handicap ?? ""));
             writer.Write((byte) 0);
             // The count is cast to a byte, so only up to 255 resolvers are described by it.
             writer.Write((byte) Resolvers.Length);

@@ -36,7 +36,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
         {
             lock (operationList)
             {
-                operationList.Add(new Tuple<SimpleConditionOperation, string>(operation, value));
+                operationList.Remove(new Tuple<SimpleConditionOperation, string>(operation, value));
             }
         }
 

@@ -226,11 +226,12 @@ namespace AlveTo.Connector.Features
 				this.connectorProxyService.LobbyState.SendMessageForLocalPlayer("[GProxy] Disconnected from remote host. Trying reconnect.");
 				this.synchronized = false;
 				var task = CreateReconnectTask();
-				this.reconnectTaskTokenSource = new CancellationTokenSource();
+				var tokenSource = this.reconnectTaskTokenSource = new CancellationTokenSource();
 				task.ContinueWith(_ =>
 				{
-					this.reconnectTaskTokenSource?.Dispose();
-					this.reconnectTaskTokenSource = null;
+					// Only this task's source is released; a later reconnect may have set its own.
+					tokenSource.Dispose();
+					Interlocked.CompareExchange(ref this.reconnectTaskTokenSource, null, tokenSource);
 				});
 				task.Start();
 				return DisconnectContinueAction.None;

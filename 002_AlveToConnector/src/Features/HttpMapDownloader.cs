@@ -144,7 +144,7 @@ namespace AlveTo.Connector.Features
 					webRequest.Abort();
 				});
 
-				WebResponse response = await webRequest.GetResponseAsync();
+				using WebResponse response = await webRequest.GetResponseAsync();
 				if (response.ContentLength != -1 && response.ContentLength != httpMapInfo.Size)
 				{
 					throw new IOException($"Unexpected response content length. Expected {httpMapInfo.Size} got {response.ContentLength}");

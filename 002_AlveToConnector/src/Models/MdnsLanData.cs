@@ -68,9 +68,8 @@ namespace AlveTo.Connector.Models
         public byte Unknown2 { get => _unknown2; set => _unknown2 = value; }
 
         /// <summary>
-        /// Layout: tag 10 with a one-byte name length and the name, then bytes 16 and 0, then ten
-        /// key/value blocks. The name length is cast to a byte, so a name longer than 255 bytes
-        /// gives a wrong length.
+        /// Layout: tag 10 with the name length (written like the block lengths) and the name, then
+        /// bytes 16 and 0, then ten key/value blocks.
         /// </summary>
         public byte[] Assembly()
         {
@@ -80,7 +79,7 @@ namespace AlveTo.Connector.Models
 
             writer.Write((byte)10);
             byte[] gn = encoding.GetBytes(GameName);
-            writer.Write((byte)gn.Length);
+            AppendLength(writer, gn.Length);
             writer.Write(gn);
 
             writer.Write((byte)16);

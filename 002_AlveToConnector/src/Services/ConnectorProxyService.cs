@@ -733,15 +733,17 @@ namespace AlveTo.Connector.Services
                 {
                     return;
                 }
-                // The flag is set before the threads are interrupted and the socket is disposed.
-                // This way the worker catch blocks see the disposal and stay quiet. The pause
-                // events are not disposed here.
+                // The flag is set before the threads are interrupted and the socket and pause
+                // events are disposed. This way the worker catch blocks see the disposal and stay
+                // quiet.
                 isDisposed = true;
                 // A worker thread that disposes its own worker (through a disconnect) is not
                 // interrupted: the pending interrupt would break its next lock wait in Dispose.
                 if (readerThread != System.Threading.Thread.CurrentThread) readerThread?.Interrupt();
                 if (senderThread != System.Threading.Thread.CurrentThread) senderThread?.Interrupt();
                 localSocket?.Dispose();
+                readerPauseEvent?.Dispose();
+                senderPauseEvent?.Dispose();
             }
         }
 

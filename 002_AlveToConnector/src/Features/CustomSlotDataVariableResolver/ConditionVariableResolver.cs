@@ -117,6 +117,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     catch (Exception e)
                     {
                         Console.WriteLine(e);
+                        variable = null;
                     }
                 }
                 if (variable != null)

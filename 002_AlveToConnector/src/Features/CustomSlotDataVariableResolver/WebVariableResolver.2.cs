@@ -179,12 +179,11 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 }
             });
             requestThread.Name = "HTTP-Request";
-            requestThread.Start();
 
-            // Added after Start; if the thread finishes first, this entry stays until the next
-            // request or leave replaces it.
+            // Added before Start, so a thread that finishes at once still removes its own entry.
             _playerVariablesRequest.TryAdd(playerId,
                 new KeyValuePair<CancellationTokenSource, Thread>(cancellationTokenSource, requestThread));
+            requestThread.Start();
         }
 
         private Action GetRequestAction(byte playerId, string url, CancellationToken cancellationToken)
@@ -201,7 +200,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 // Abort makes GetResponse throw a WebException with status RequestCanceled.
                 cancellationToken.Register(() => { request.Abort(); });
 
-                WebResponse response = request.GetResponse();
+                using WebResponse response = request.GetResponse();
                 ContentType contentType = new ContentType(response.ContentType);
                 // Parameters such as charset are ignored; only the media type must be
                 // application/json.
@@ -215,6 +214,10 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 ConcurrentDictionary<string, string> rawData = new ConcurrentDictionary<string, string>();
                 foreach (var kvp in parsedData)
                     rawData.TryAdd(kvp.Key.ToUpper(), kvp.Value?.ToString() ?? "");
+                // A fetch cancelled meanwhile (the player left, or a newer request replaced it)
+                // stores nothing.
+                if (cancellationToken.IsCancellationRequested)
+                    return;
                 // The whole map is replaced at once, so readers never see a half-filled set.
                 _playerVariables[playerId] = rawData;
                 Updated?.Invoke(this, playerId);

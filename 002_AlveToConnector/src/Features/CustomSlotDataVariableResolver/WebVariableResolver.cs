@@ -185,8 +185,9 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
             {
                 Name = "HTTP-Request"
             };
-            newThread.Start();
+            // Added before Start, so a fetch that ends at once still removes its own entry.
             _playerVariablesRequest.TryAdd(playerId, new KeyValuePair<CancellationTokenSource, Thread>(cancelSource, newThread));
+            newThread.Start();
         }
 
         private Action GetRequestAction(byte playerId, string url, CancellationToken cancellationToken)
@@ -205,7 +206,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 // status RequestCanceled, which is not logged.
                 cancellationToken.Register(() => { webRequest.Abort(); });
 
-                var webResponse = webRequest.GetResponse();
+                using var webResponse = webRequest.GetResponse();
                 var contentType = new ContentType(webResponse.ContentType);
                 // Any media type other than application/json fails the fetch. Parameters such as
                 // charset are ignored.
@@ -226,6 +227,12 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     newData.TryAdd(kv.Key.ToUpper(), kv.Value?.ToString() ?? "");
                 }
 
+                // A fetch cancelled meanwhile (the player left, or a newer request replaced it)
+                // stores nothing.
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    return;
+                }
                 // The whole dictionary is swapped at once, so readers see either the old set or
                 // the new one.
                 _playerVariables[playerId] = newData;

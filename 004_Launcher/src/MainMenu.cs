@@ -290,16 +290,17 @@ namespace Launcher
             }
 
             Settings updSettings = new Settings(m_Settings);
+            // The window is changed on its own thread (requests arrive on the pipe's)
             if(launchSettings.Get<bool>("IsStartMinimised"))
-                WindowState = FormWindowState.Minimized;
+                Invoke((MethodInvoker)(() => WindowState = FormWindowState.Minimized));
             if(launchSettings.Get<bool>("IsHideToTray"))
-                TrayMinimise();
+                Invoke((MethodInvoker)TrayMinimise);
             updSettings.WC3Settings["InstallPath"] = launchSettings.Get<string>("InstallPath").Length != 0 ? launchSettings["InstallPath"] : updSettings.WC3Settings["InstallPath"];
             updSettings.WC3Settings["LaunchArgs"] = $"{launchSettings["WINDOWMODE"]}{launchSettings["LOADEDMAP"]}";
             updSettings.WC3Settings["IsMultiWindow"] = launchSettings["IsMultiWindow"];
             updSettings.WC3Settings["IsLoadLibrary"] = launchSettings["IsLoadLibrary"];
             updSettings.WC3Settings["IsDevMode"] = launchSettings["IsDevMode"];
-            updSettings.WESettings["InstallPath"] = wesettings.Get<string>("InstallPath").Length != 0 ? wesettings["InstallPath"] : updSettings.WC3Settings["InstallPath"];
+            updSettings.WESettings["InstallPath"] = wesettings.Get<string>("InstallPath").Length != 0 ? wesettings["InstallPath"] : updSettings.WESettings["InstallPath"];
             updSettings.WESettings["LaunchArgs"] = launchSettings["LOADEDMAP"];
             updSettings.WESettings["IsLoadLibrary"] = launchSettings["IsLoadLibrary"];
             updSettings.WESettings["IsDevMode"] = launchSettings["IsDevMode"];
@@ -346,8 +347,10 @@ namespace Launcher
                 }
                 catch (Exception)
                 {
-                    //There was an error opening the pipe
-                    break;
+                    //There was an error opening the pipe; an error with a request drops that request alone
+                    if (Server == null || Server.IsConnected == false)
+                        break;
+                    Server.Dispose();
                 }
             }
         }
@@ -398,9 +401,10 @@ namespace Launcher
                             continue;
                         }
 
-                        // We presume there is a order
+                        // A new file's folder may be new too, and not every archive lists its folders
                         try
                         {
+                            Directory.CreateDirectory(Path.GetDirectoryName(completeFileName));
                             using (Stream st = new FileStream(completeFileName, FileMode.OpenOrCreate))
                             {
                                 st.Close();
@@ -537,6 +541,12 @@ namespace Launcher
             client.DownloadProgressChanged += (s, e) => updaterForm.SetProgressState(e.BytesReceived, e.TotalBytesToReceive);
             client.DownloadFileCompleted += (s, e) =>
             {
+                // A failed or cancelled download leaves no archive to update from
+                if (e.Error != null || e.Cancelled)
+                {
+                    updaterForm.Close();
+                    return;
+                }
                 updaterForm.SetProgressFinished();
                 Thread.Sleep(1000);
                 updater.Start();
@@ -594,7 +604,10 @@ namespace Launcher
             LVersion.Text += m_ProcessPath.Version.ToString(4);
             // Close if another UJAPI process already exists
             if (isOpen)
+            {
                 Close();
+                return;
+            }
 
             CheckForUpdates();
             OnTrayInit();

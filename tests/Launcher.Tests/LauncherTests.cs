@@ -83,10 +83,16 @@ namespace Launcher.Tests
                 Assert.Equal(new[] { "war3.exe", game, "-window", "-loadfile", "Maps/My Map.w3x" }, GameLog(game));
                 WaitFor(() => { lock (output) return output.ToString().Contains($"inject {Path.Combine(app, Warcraft.LuaLibrary)} into"); }, "the Lua library load");
 
+                // The window options reach the first copy's window on its own thread: X refuses a window changed from another
+                Process tray = Mono(Path.Combine(app, "UjAPILauncher.exe"), "-ujapi tray");
+                Assert.True(tray.WaitForExit(30000) && tray.ExitCode == 0);
+
                 Process third = Mono(Path.Combine(app, "UjAPILauncher.exe"), $"-editorpath \"{editor}\" -launch Editor");
                 Assert.True(third.WaitForExit(30000) && third.ExitCode == 0);
                 Assert.Equal(new[] { "worldedit.exe", editor }, GameLog(editor));
                 Assert.False(File.Exists(Path.Combine(game, "worldedit.exe")));
+                lock (output)
+                    Assert.DoesNotContain("X11 Error", output.ToString());
             }
             finally
             {
@@ -175,12 +181,16 @@ namespace Launcher.Tests
                 zip.CreateEntryFromFile(Path.Combine(Bin, "Game.exe"), "UjAPILauncher.exe");
                 using (var writer = new StreamWriter(zip.CreateEntry("newfile.txt").Open()))
                     writer.Write("new in this release");
+                // A file in a new folder, with no entry of its own for the folder
+                using (var writer = new StreamWriter(zip.CreateEntry("docs/readme.txt").Open()))
+                    writer.Write("a new folder's file");
             }
 
             Process updater = Mono(Path.Combine(app, "UjAPILauncherOld.exe"), "-justdoupdate");
             Assert.True(updater.WaitForExit(30000));
 
             Assert.Equal("new in this release", File.ReadAllText(Path.Combine(app, "newfile.txt")));
+            Assert.Equal("a new folder's file", File.ReadAllText(Path.Combine(app, "docs", "readme.txt")));
             Assert.Equal(File.ReadAllBytes(Path.Combine(Bin, "Game.exe")), File.ReadAllBytes(Path.Combine(app, "UjAPILauncher.exe")));
             Assert.False(File.Exists(Path.Combine(app, "UjAPI_Update.zip")));
             Assert.Equal(new[] { "UjAPILauncher.exe", app }, GameLog(app));

@@ -60,7 +60,7 @@ namespace AlveTo.Connector.Tests
             {
                 EnableUserTemplate = false,
                 UndefinedValue = "?",
-                TemplateHolder = new TemplateHolder { LoadCounter = "", PlayerName = "${CORE_PLAYER_NAME} [${WEB_RANK}] ${COND_TIER}", Race = "${CORE_NONE}", Team = "", Handicap = "" },
+                TemplateHolder = new TemplateHolder { LoadCounter = "", PlayerName = "${CORE_PLAYER_NAME} [${WEB_RANK}] ${COND_TIER}", Race = "${CORE_NONE}", Team = "", Handicap = "${} ${CORE_PLAYER_NAME}" },
                 DefaultTemplateHolder = new TemplateHolder { LoadCounter = "${CORE_CLAN}", PlayerName = "x", Race = "", Team = "", Handicap = "" },
                 Resolvers = new ISlotVariablesResolver[]
                 {
@@ -74,9 +74,11 @@ namespace AlveTo.Connector.Tests
             ScriptedGameServer.Send(remote, HeaderConstants.Gps, (byte)GpsTypes.CysalixSlotsInit, init.Assembly());
 
             var cells = new Dictionary<(byte, byte), string>();
-            ReadCellsUntil(client, cells, () => cells.GetValueOrDefault(((byte)2, (byte)1)) == "Tester [gold] high" && cells.ContainsKey((2, 2)));
+            ReadCellsUntil(client, cells, () => cells.GetValueOrDefault(((byte)2, (byte)1)) == "Tester [gold] high" && cells.ContainsKey((2, 2)) && cells.ContainsKey((2, 4)));
             Assert.Equal("Orcs", cells[(2, 0)]);
             Assert.Equal("?", cells[(2, 2)]);
+            // An empty placeholder stays as written and the rest is still filled.
+            Assert.Equal("${} Tester", cells[(2, 4)]);
             Assert.False(cells.ContainsKey((2, 3)), "a column empty in both templates is not sent");
             Assert.Equal("/stats?name=Tester&clan=Orcs", http.NextRequest());
             // The lobby's last slot info follows the cells so that the client redraws the rows.
@@ -87,36 +89,6 @@ namespace AlveTo.Connector.Tests
             ReadCellsUntil(client, cells, () => cells[(2, 0)] == "Humans");
             Assert.Equal("/stats?name=Tester&clan=Humans", http.NextRequest());
             Assert.Equal("Tester [gold] high", cells[(2, 1)]);
-        }
-
-        [Fact]
-        public void SlotTemplateWithEmptyPlaceholderKeepsItAndFillsTheRest()
-        {
-            using var server = new ScriptedGameServer();
-            using var connector = new Connector(new Settings { HostPort = 0 });
-            connector.EnabledFeatures.Add(new CustomSlotDataFactory(null));
-            var lanGame = connector.RegisterGame(TestClient.Game(server.Port, 111, 222));
-            using var client = TestClient.Join(connector, lanGame.LocalHostCounter, lanGame.LocalEntryKey);
-            using var remote = server.AcceptJoin();
-            client.WritePacket(new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.CysalixPluginData, new byte[] { 0 }));
-            ScriptedGameServer.Read(remote, HeaderConstants.W3Gs, (byte)W3GsTypes.CysalixPluginData);
-
-            var init = new CysalixSlotsInit
-            {
-                EnableUserTemplate = false,
-                UndefinedValue = "?",
-                TemplateHolder = new TemplateHolder { LoadCounter = "", PlayerName = "${} ${CORE_PLAYER_NAME}", Race = "", Team = "", Handicap = "" },
-                DefaultTemplateHolder = new TemplateHolder { LoadCounter = "", PlayerName = "", Race = "", Team = "", Handicap = "" },
-                Resolvers = new ISlotVariablesResolver[0]
-            };
-            ScriptedGameServer.Send(remote, HeaderConstants.Gps, (byte)GpsTypes.CysalixSlotsInit, init.Assembly());
-            // A slot info redraws the rows with the template.
-            ScriptedGameServer.Send(remote, HeaderConstants.W3Gs, (byte)W3GsTypes.SlotInfo,
-                BitConverter.GetBytes((ushort)ScriptedGameServer.Slots.Length), ScriptedGameServer.Slots);
-
-            var cells = new Dictionary<(byte, byte), string>();
-            ReadCellsUntil(client, cells, () => cells.ContainsKey((2, 1)));
-            Assert.Equal("${} Tester", cells[(2, 1)]);
         }
 
         [Fact]

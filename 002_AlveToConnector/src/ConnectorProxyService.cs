@@ -13,5 +13,8 @@ namespace AlveTo.Connector
     /// </summary>
     public delegate void ConnectionStateChangeDelegate(ConnectorProxyService proxyService, ConnectionState newState);
 
+    /// <summary>
+    /// Raised when a LAN game is registered or unregistered.
+    /// </summary>
     public delegate void RegisteredGameStateChangeDelegate(LanGame lanGame, LanGameState newState);
 }

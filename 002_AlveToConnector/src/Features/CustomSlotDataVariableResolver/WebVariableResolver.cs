@@ -36,8 +36,19 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
 
         public string SourceUrl { get; set; }
 
+        /// <summary>
+        /// Keys are player ids; each inner map holds upper-cased variable names without the prefix.
+        /// </summary>
         private ConcurrentDictionary<byte, ConcurrentDictionary<string, string>> _playerVariables = new ConcurrentDictionary<byte, ConcurrentDictionary<string, string>>();
+        /// <summary>
+        /// At most one request thread per player; its token source lets a newer request or a leave
+        /// cancel it.
+        /// </summary>
         private ConcurrentDictionary<byte, KeyValuePair<CancellationTokenSource, Thread>> _playerVariablesRequest = new ConcurrentDictionary<byte, KeyValuePair<CancellationTokenSource, Thread>>();
+        /// <summary>
+        /// Last URL requested per player, used to skip a refetch when the resolved URL has not
+        /// changed.
+        /// </summary>
         private ConcurrentDictionary<byte, string> _playerLastUrlRequest = new ConcurrentDictionary<byte, string>();
 
         public WebVariableResolver(AbstractVariableProcessor playerEvents, ISlotVariablesResolver parentResolver, Connector connector = null)
@@ -51,6 +62,8 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 _variableProcessor.Updated += VariablesUpdated;
             }
 
+            // Proxy settings come from the connector only at construction; without a connector the
+            // proxy stays off unless set later.
             SocksOptions = connector?.Settings.SocksOptions;
         }
 
@@ -68,6 +81,8 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 return null;
             }
 
+            // Stripping uses Prefix.Length plus one for the underscore, which relies on ToUpper
+            // keeping the prefix length.
             variableName = variableName.Substring(Prefix.Length + 1);
 
             if (_playerVariables.TryGetValue(playerId, out var variables))

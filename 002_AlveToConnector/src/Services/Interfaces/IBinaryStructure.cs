@@ -6,6 +6,9 @@ namespace AlveTo.Connector.Services.Interfaces
     /// </summary>
     public interface IBinaryStructure
     {
+        /// <summary>
+        /// Assembly and Parse must use the same layout so Parse can read back what Assembly wrote.
+        /// </summary>
         byte[] Assembly();
 
         void Parse(byte[] data);

@@ -7,9 +7,13 @@ namespace AlveTo.Connector.Services.Interfaces
     /// </summary>
     public enum DisconnectContinueAction
     {
+        /// <summary>
+        /// Dispose carries on the normal teardown; None leaves it to the hook.
+        /// </summary>
         Dispose, None
     }
 
+    // Disconnect hooks to override disconnect behavior
     public interface IDisconnectHook
     {
         DisconnectContinueAction OnDisconnect(Source source);

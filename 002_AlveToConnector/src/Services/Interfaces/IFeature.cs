@@ -5,6 +5,9 @@ namespace AlveTo.Connector.Services.Interfaces
     /// </summary>
     public interface IFeature
     {
+        /// <summary>
+        /// Position among features.
+        /// </summary>
         int Order { get; }
     }
 }

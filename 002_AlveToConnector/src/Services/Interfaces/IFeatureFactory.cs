@@ -8,6 +8,9 @@ namespace AlveTo.Connector.Services.Interfaces
     /// </summary>
     public interface IFeatureFactory
     {
+        /// <summary>
+        /// Flag bit this factory's feature is tied to.
+        /// </summary>
         uint FeatureFlag { get; }
         IFeature CreateFeature(ConnectorProxyService connectorProxy);
     }

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 
 namespace AlveTo.Connector.Services.Interfaces
 {
+    /// <summary>
+    /// Maps per-player variable names to string values under a name prefix.
+    /// </summary>
     public interface ISlotVariablesResolver
     {
         /// <summary>
@@ -11,10 +14,12 @@ namespace AlveTo.Connector.Services.Interfaces
         /// </summary>
         event VariablesUpdatedDelegate Updated;
 
+        // source, playerId
         string Prefix { get; }
 
         VariableResolversEnum Type { get; }
 
+        // null if cannot be resolved
         /// <summary>
         /// WebVariableResolver returns null when the name lacks its prefix or is not cached.
         /// </summary>

@@ -77,6 +77,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
             lock (operationList)
             {
                 // operationList Length
+                // Count is stored in one byte; more than 255 operations would wrap.
                 writer.Write((byte)operationList.Count);
                 foreach (var tuple in operationList)
                 {

@@ -3,6 +3,9 @@ using System;
 
 namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionResolver
 {
+    /// <summary>
+    /// A condition that yields a string per player and can be stored in binary form.
+    /// </summary>
     public interface ICondition : IBinaryStructure
     {
         ConditionType Type { get; }

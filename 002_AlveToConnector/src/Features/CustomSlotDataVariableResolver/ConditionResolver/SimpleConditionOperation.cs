@@ -30,6 +30,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
         public bool Elevation(byte playerId, ISlotVariablesResolver resolver)
         {
             var frameKey = new Tuple<byte, ISlotVariablesResolver>(playerId, resolver);
+            // Re-entry for a pair already on this thread's stack yields false rather than a value.
             if (callFrames.Value.Contains(frameKey))
             {
                 return false;
@@ -166,6 +167,8 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
             var writer = new BinaryWriter(ms);
             var encoding = new UTF8Encoding();
 
+            // The raw bytes carry no length prefix, so the zero is the only delimiter and neither
+            // string may contain a NUL char.
             // VariableName
             writer.Write(encoding.GetBytes(VariableName));
             writer.Write((byte)0); // Nullable
@@ -190,6 +193,8 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
             VariableName = reader.ReadNullTerminated();
 
             // Operation
+            // The byte is cast without range checking; unknown values only show up as false when
+            // evaluated.
             Operation = (Operations)reader.ReadByte();
 
             // Value
@@ -198,6 +203,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
 
         public void Parse(byte[] data)
         {
+            // Reads a single condition; bytes after the second terminator are ignored.
             var reader = new BinaryReader(new MemoryStream(data, false));
             Parse(reader);
         }

@@ -15,6 +15,10 @@ using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace AlveTo.Gui.ViewModels;
 
+/// <summary>
+/// Window model for the updater; it lists a fixed set of products, each wrapped in its own row
+/// model.
+/// </summary>
 public class UpdaterWindowViewModel : ReactiveObject, IDisposable
 {
     /// <summary>
@@ -23,10 +27,16 @@ public class UpdaterWindowViewModel : ReactiveObject, IDisposable
     /// </summary>
     public ObservableCollection<ProductInfoViewModel> Products { get; } = new()
     {
+        // Exactly two rows, the connector and UjApi, taken from the shared updater service.
+        // The order here is the display order.
         new ProductInfoViewModel(App.Current.UpdaterService.ConnectorProduct),
         new ProductInfoViewModel(App.Current.UpdaterService.UjApiProduct)
     };
 
+    /// <summary>
+    /// Row model for one product. It mirrors the product's observable state and forwards user
+    /// actions to it.
+    /// </summary>
     public class ProductInfoViewModel : ReactiveObject
     {
         private UpdaterProduct _product;

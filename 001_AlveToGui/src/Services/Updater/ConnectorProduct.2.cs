@@ -7,21 +7,8 @@ using System.Windows;
 
 namespace AlveTo.Gui.Services.Updater
 {
-    sealed class ConnectorProduct : UpdaterProduct
+    sealed partial class ConnectorProduct : UpdaterProduct
     {
-		public ConnectorProduct(UpdaterService updater): base(updater) 
-        {
-            State = UpdaterProductState.NotChecked;
-        }
-
-        public override string ProductId => "connector";
-
-        public static string Version => Assembly.GetEntryAssembly().GetName().Version.ToString();
-
-        public override string CurrentVersion => Version;
-
-        public override bool CanSeparate => false;
-
         public override UpdaterBatBuilder GetUpdateBatPart()
         {
             if (State != UpdaterProductState.ReadyToInstall)

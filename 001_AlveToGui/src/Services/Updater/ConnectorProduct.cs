@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace AlveTo.Gui.Services.Updater
 {
-    sealed class ConnectorProduct : UpdaterProduct
+    sealed partial class ConnectorProduct : UpdaterProduct
     {
         public static string Version => Assembly.GetEntryAssembly().GetName().Version.ToString();
 

@@ -9,41 +9,8 @@ using System.Windows;
 
 namespace AlveTo.Gui.Services.Updater
 {
-    sealed class UjApiProduct : UpdaterProduct
+    sealed partial class UjApiProduct : UpdaterProduct
     {
-		public UjApiProduct(UpdaterService updater): base(updater) 
-        {
-            if (CurrentVersion == "0.0.0.0")
-                State = UpdaterProductState.None;
-            else
-                State = UpdaterProductState.NotChecked;
-		}
-
-		public override string ProductId => "ujapi";
-
-		public static string UjApiPath => Path.Combine(Directory.GetParent(Assembly.GetEntryAssembly().Location).ToString(), "UjApi");
-
-        public static string UjApiExecutable => "UjAPILauncher.exe";
-
-        public static string Version
-        {
-            get
-            {
-                try
-                {
-                    return FileVersionInfo.GetVersionInfo(Path.Combine(UjApiPath, UjApiExecutable)).ProductVersion;
-                }
-                catch (Exception)
-                {
-                    return "0.0.0.0";
-                }
-            }
-        }
-
-        public override string CurrentVersion => Version;
-
-        public override bool CanSeparate => true;
-
         public override UpdaterBatBuilder GetUpdateBatPart()
         {
             if (State != UpdaterProductState.ReadyToInstall)

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace AlveTo.Gui.Services.Updater
 {
-    sealed class UjApiProduct : UpdaterProduct
+    sealed partial class UjApiProduct : UpdaterProduct
     {
         public static string UjApiPath => Path.Combine(Directory.GetParent(Assembly.GetEntryAssembly().Location).ToString(), "UjApi");
         public static string UjApiExecutable => "UjAPILauncher.exe";

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace AlveTo.Gui.Services.Updater
 {
-    public abstract class UpdaterProduct : ReactiveObject, IDisposable
+    public abstract partial class UpdaterProduct : ReactiveObject, IDisposable
     {
         static NLog.Logger log = NLog.LogManager.GetCurrentClassLogger();
         UpdaterService _updater;

@@ -50,6 +50,23 @@ namespace HandyControl.Themes
         public static ThemeManager Current { get; } = new ThemeManager();
 
         public ApplicationTheme ApplicationTheme { get; set; }
+
+        /// <summary>The stand-in does not watch the system theme, so this is never raised.</summary>
+        public event EventHandler<HandyControl.Data.FunctionEventArgs<SystemTheme>> SystemThemeChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public class SystemTheme
+        {
+            public SystemTheme(ApplicationTheme currentTheme)
+            {
+                CurrentTheme = currentTheme;
+            }
+
+            public ApplicationTheme CurrentTheme { get; set; }
+        }
     }
 
     /// <summary>The theme dictionaries App.xaml merges; the stand-in has no styles to give.</summary>
@@ -62,8 +79,31 @@ namespace HandyControl.Themes
     }
 }
 
+namespace HandyControl.Data
+{
+    /// <summary>Routed event arguments that carry one value.</summary>
+    public class FunctionEventArgs<T> : RoutedEventArgs
+    {
+        public FunctionEventArgs(T info)
+        {
+            Info = info;
+        }
+
+        public T Info { get; set; }
+    }
+}
+
 namespace HandyControl.Tools
 {
+    public static class ApplicationHelper
+    {
+        /// <summary>The pack URI of a resource in the named assembly.</summary>
+        public static Uri GetAbsoluteUri(string assemblyName, string path)
+        {
+            return new Uri($"pack://application:,,,/{assemblyName};component/{path}", UriKind.Absolute);
+        }
+    }
+
     public class ConfigHelper
     {
         public static ConfigHelper Instance { get; } = new ConfigHelper();

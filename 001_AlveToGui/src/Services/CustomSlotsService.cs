@@ -26,6 +26,8 @@ namespace AlveTo.Gui.Services
                 bool validConditions = true;
                 foreach (var CustomSlotsSimpleConditionModel in preset.Conditions)
                 {
+                    // Each saved condition is rebuilt as a SimpleConditionOperation and evaluated
+                    // against the parent resolver; the first failure skips the preset.
                     var conditionVariableResolver = new ConditionResolver.SimpleConditionOperation();
                     {
                         conditionVariableResolver.Operation = CustomSlotsSimpleConditionModel.Operation;
@@ -39,6 +41,8 @@ namespace AlveTo.Gui.Services
                 {
                     if (!preset.IsServerPriority || serverSlotsInit.TemplateHolder.Race == null && serverSlotsInit.TemplateHolder.Handicap == null && serverSlotsInit.TemplateHolder.PlayerName == null && serverSlotsInit.TemplateHolder.LoadCounter == null && serverSlotsInit.TemplateHolder.Team == null)
                     {
+                        // Indexed like VariableSources; a source that is neither web nor condition leaves
+                        // its slot null.
                         var resolvers = new ISlotVariablesResolver[preset.VariableSources.Count];
 
                         for (int i = 0; i < preset.VariableSources.Count; ++i)
@@ -53,6 +57,8 @@ namespace AlveTo.Gui.Services
                             }
                             else if (preset.VariableSources[i] is ConditionVariableSourceModel condition)
                             {
+                                // This dictionary instance is the one filled below, so entries added after
+                                // assignment are visible through the resolver.
                                 ConditionVariableResolver conditionVariableResolver = new ConditionVariableResolver(customSlotData, parentVariablesResolver)
                                 {
                                     Prefix = condition.Prefix,
@@ -62,6 +68,8 @@ namespace AlveTo.Gui.Services
 
                                 foreach (var conditionKeyValuePair in condition.Variables)
                                 {
+                                    // Only enum condition variables become entries; other kinds are
+                                    // skipped.
                                     if (conditionKeyValuePair.Value is EnumConditionModel enumConditionModel)
                                     {
                                         ConditionResolver.EnumCondition enumCondition = new ConditionResolver.EnumCondition
@@ -84,6 +92,8 @@ namespace AlveTo.Gui.Services
                             }
                         }
 
+                        // Field names differ between the models: DownloadCounter maps to LoadCounter and
+                        // Nickname to PlayerName; the preset's DefaultValue fills unresolved variables.
                         return new CysalixSlotsInit(customSlotData, parentVariablesResolver)
                         {
                             TemplateHolder = new TemplateHolder
@@ -112,6 +122,10 @@ namespace AlveTo.Gui.Services
 
         #region Nested types
 
+        /// <summary>
+        /// Debugger resolver: CORE variables are tried first, then each resolver in array order;
+        /// the first non-null result wins.
+        /// </summary>
         public sealed class DebuggerVariableProcessor : AbstractVariableProcessor, IDisposable
         {
             private DictionaryVariableResolver _coreVariableResolver = new DictionaryVariableResolver();
@@ -146,6 +160,10 @@ namespace AlveTo.Gui.Services
                 _coreVariableResolver.SetVariables(variables);
             }
 
+            /// <summary>
+            /// Allowed only once. The array is cloned so later changes to the caller's array do not
+            /// alter lookup order; Dispose undoes the subscriptions made here and disposes the resolvers.
+            /// </summary>
             public void SetResolvers(ISlotVariablesResolver[] slotVariablesResolvers)
             {
                 if (_resolvers != null)
@@ -159,11 +177,14 @@ namespace AlveTo.Gui.Services
 
             public override string ResolveVariable(byte playerId, string variableName)
             {
+                // Upper-cased before any lookup; CORE keys are stored upper-case, so CORE names
+                // match in any case, and other resolvers always receive upper-case names.
                 variableName = variableName.ToUpper();
 
                 string result = _coreVariableResolver.ResolveVariable(playerId, variableName);
                 if (result == null)
                 {
+                    // Before SetResolvers only CORE is consulted; null when nothing resolves.
                     if (_resolvers != null)
                     {
                         foreach (var slotVariablesResolver in _resolvers)
@@ -178,6 +199,10 @@ namespace AlveTo.Gui.Services
                 return result;
             }
 
+            /// <summary>
+            /// Keys must be distinct across CORE and all resolvers: Dictionary.Add throws
+            /// ArgumentException on a duplicate.
+            /// </summary>
             public override System.Collections.Generic.IReadOnlyDictionary<string, string> GetPlayerVariables(byte playerId)
             {
                 var result = new System.Collections.Generic.Dictionary<string, string>();
@@ -197,6 +222,9 @@ namespace AlveTo.Gui.Services
                 return result;
             }
 
+            /// <summary>
+            /// Handles the state before SetResolvers, when only the CORE subscription exists.
+            /// </summary>
             public void Dispose()
             {
                 _coreVariableResolver.Updated -= OnResolversVariablesUpdated;
@@ -211,12 +239,19 @@ namespace AlveTo.Gui.Services
             }
         }
 
+        /// <summary>
+        /// In-memory source behind the CORE_ names, e.g. "CORE_MAP" reads the stored key "MAP".
+        /// </summary>
         private class DictionaryVariableResolver : ISlotVariablesResolver
         {
             public event VariablesUpdatedDelegate Updated;
 
             private System.Collections.Generic.Dictionary<string, string> _variables = new System.Collections.Generic.Dictionary<string, string>();
 
+            /// <summary>
+            /// Replaces all stored variables. Keys are upper-cased, so two keys differing only in
+            /// case throw ArgumentException. Updated always reports player id 1.
+            /// </summary>
             public void SetVariables(System.Collections.Generic.IDictionary<string, string> variables)
             {
                 _variables.Clear();
@@ -230,10 +265,13 @@ namespace AlveTo.Gui.Services
 
             public string ResolveVariable(byte playerId, string variableName)
             {
+                // Names without the "CORE_" prefix are not handled here and give null.
                 if (!variableName.StartsWith(Prefix + "_"))
                     return null;
                 variableName = variableName.Substring(Prefix.Length + 1);
                 variableName = variableName.ToUpper();
+                // PLAYER_ID is always "1" whatever playerId is passed, and shadows a stored
+                // PLAYER_ID key.
                 if (variableName == "PLAYER_ID")
                     return ((int)1).ToString();
 
@@ -243,6 +281,10 @@ namespace AlveTo.Gui.Services
                 return null;
             }
 
+            /// <summary>
+            /// Ignores playerId and re-adds the prefix, e.g. stored "MAP" is listed as "CORE_MAP";
+            /// the fixed PLAYER_ID is not listed.
+            /// </summary>
             public System.Collections.Generic.IReadOnlyDictionary<string, string> GetPlayerVariables(byte playerId)
             {
                 var result = new System.Collections.Generic.Dictionary<string, string>();

@@ -23,6 +23,7 @@ namespace AlveTo.Gui.Services
             TypeNameHandling = TypeNameHandling.Auto,
             NullValueHandling = NullValueHandling.Ignore,
             Formatting = Formatting.Indented,
+            // Restore problem with loading settings
             Error = (sender, args) => args.ErrorContext.Handled = true
         };
 

@@ -12,8 +12,16 @@ namespace AlveTo.Gui.Styles
         private static CustomTheme current;
         private ResourceDictionary darkResources;
         private ResourceDictionary lightResources;
+        /// <summary>
+        /// Keeps its default until the first system theme change arrives; only Dark selects the
+        /// dark overrides.
+        /// </summary>
         private ApplicationTheme currentTheme;
 
+        /// <summary>
+        /// Set-once: the setter throws once a value exists, and the constructor registers only the
+        /// first instance built, so later instances never replace it.
+        /// </summary>
         public static CustomTheme Current
         {
             get => current;
@@ -43,6 +51,8 @@ namespace AlveTo.Gui.Styles
 
         private void UpdateTheme()
         {
+            // Cleared first so exactly one override dictionary is merged at a time; both
+            // dictionaries are built once in the constructor and reused.
             MergedDictionaries.Clear();
 
             if (currentTheme == ApplicationTheme.Dark)

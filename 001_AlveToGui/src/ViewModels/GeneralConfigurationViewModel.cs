@@ -145,6 +145,10 @@ namespace AlveTo.Gui.ViewModels
             }
         }
 
+        /// <summary>
+        /// Builds a fresh model from the current edits; theme and language must be selected, since
+        /// their Value is read without a null check.
+        /// </summary>
         public object BuildConfiguration()
         {
             return new GeneralConfigurationModel

@@ -4,6 +4,9 @@ using AlveTo.Gui.Windows;
 
 namespace AlveTo.Gui.ViewModels
 {
+    /// <summary>
+    /// Top-bar commands; each click on the log command opens a new log window instance.
+    /// </summary>
     internal class MainWindowTopBarModelView
     {
         public OpenSettingsCommand OpenSettingsCommand { get; }

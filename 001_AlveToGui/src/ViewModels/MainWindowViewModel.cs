@@ -10,6 +10,10 @@ using AlveTo.Gui.Services;
 
 namespace AlveTo.Gui.ViewModels
 {
+    /// <summary>
+    /// Main-window state for update checks; ConsensusUpdaterState mirrors the updater service's
+    /// ConsensusState.
+    /// </summary>
     public class MainWindowViewModel : ReactiveObject
     {
         public ICommand CheckApplicationUpdatesCommand { get; }

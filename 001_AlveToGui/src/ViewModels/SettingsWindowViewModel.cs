@@ -50,6 +50,7 @@ namespace AlveTo.Gui.ViewModels
                 CustomSlotsConfigurationViewModel.DeepPropertyChanged += GeneralConfiguration_DeepPropertyChanged;
             }
 
+            // Reset after wiring so that values loaded during construction do not count as edits.
             IsChanged = false;
         }
 
@@ -77,6 +78,8 @@ namespace AlveTo.Gui.ViewModels
                 }
                 catch (InvalidSettingsException)
                 {
+                    // Switches to the tab holding the invalid field, then rethrows so the outer
+                    // handler shows the message.
                     SelectedIndex = 0;
                     throw;
                 }
@@ -106,6 +109,8 @@ namespace AlveTo.Gui.ViewModels
                 App.Current.SettingsService.GeneralConfigurationModel = generalConfigurationModel;
                 App.Current.SettingsService.GameLauncherConfiguration = gameLauncherConfigurationModel;
                 App.Current.SettingsService.CustomSlotsDataConfigurationModel = customSlotsDataConfigurationModel;
+                // Assigned models only take effect after UpdateSettings, which lets listeners such
+                // as the launch list refresh.
                 App.Current.UpdateSettings();
                 // Cleared only after UpdateSettings returns; if it throws, the window stays marked
                 // as changed.

@@ -76,8 +76,15 @@ namespace AlveTo.Gui.Properties.Langs
         /// built at the moment it is shown. The result is a plain string and does not follow later
         /// culture switches. ResourceManager.GetString returns null for a key that does not exist.
         /// </summary>
+        /// <param name="key">Resource key name.</param>
+        /// <returns>Language value.</returns>
         public static String GetLang(String key)
         {
+            // The culture is passed explicitly so the lookup follows the Culture property rather
+            // than the thread. When Culture is null, ResourceManager falls back to the current UI
+            // culture. An unknown key returns null, and a null key throws. The result is a
+            // one-time copy: unlike bound texts, it does not change when the language changes
+            // later.
             return Lang.ResourceManager.GetString(key, Lang.Culture);
         }
         /// <summary>
@@ -86,6 +93,9 @@ namespace AlveTo.Gui.Properties.Langs
         /// below, not just a resource name. Because the source is Instance, the target refreshes
         /// whenever UpdateLangs raises that name.
         /// </summary>
+        /// <param name="dependencyObject">Dependency object.</param>
+        /// <param name="dependencyProperty">Dependency property.</param>
+        /// <param name="key">Lang key.</param>
         public static void SetLang(DependencyObject dependencyObject, DependencyProperty dependencyProperty, String key)
         {
             // OneWay because the strings are read-only; nothing flows back from the element.
@@ -199,6 +209,8 @@ namespace AlveTo.Gui.Properties.Langs
             OnPropertyChanged(@"GeneralConfigurationEnableLogsRecord");
             OnPropertyChanged(@"GeneralConfigurationEnableSocks");
             OnPropertyChanged(@"GeneralConfigurationHttpViaSocks");
+            // The language selector's own label is in this list, so it switches along with the
+            // rest of the window when a new culture is chosen.
             OnPropertyChanged(@"GeneralConfigurationLanguage");
             OnPropertyChanged(@"GeneralConfigurationLogsPath");
             OnPropertyChanged(@"GeneralConfigurationMainSettings");
@@ -904,6 +916,9 @@ namespace AlveTo.Gui.Properties.Langs
         }
         #endregion
 
+        /// <summary>
+        /// Raised when a language property changes.
+        /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
@@ -911,6 +926,7 @@ namespace AlveTo.Gui.Properties.Langs
         /// a language switch should happen where the bound elements can be updated, normally the UI
         /// thread.
         /// </summary>
+        /// <param name="propertyName">Property name.</param>
         protected virtual void OnPropertyChanged(String propertyName)
         {
             // The null-conditional call skips raising when nothing has subscribed yet, for example

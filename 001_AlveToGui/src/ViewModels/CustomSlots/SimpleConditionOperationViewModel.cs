@@ -9,6 +9,9 @@ using SimpleConditionModel = AlveTo.Gui.Models.Settings.CustomSlots.SimpleCondit
 
 namespace AlveTo.Gui.ViewModels.CustomSlots;
 
+/// <summary>
+/// Editor for one custom-slot condition: variable, operation and comparison value.
+/// </summary>
 public class SimpleConditionOperationViewModel : DeepPropertyChangedNotifier, IConfigurationHolder
 {
     private string _variableName;
@@ -32,6 +35,10 @@ public class SimpleConditionOperationViewModel : DeepPropertyChangedNotifier, IC
         Operation = simpleConditionModel.Operation;
     }
 
+    /// <summary>
+    /// Defaults for a newly added condition: the name becomes "EMPTY" and the operation is
+    /// Equal.
+    /// </summary>
     public SimpleConditionOperationViewModel()
     {
         // Goes through the setter, so a new condition starts with VariableName "EMPTY".

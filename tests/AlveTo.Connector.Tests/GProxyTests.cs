@@ -126,7 +126,14 @@ namespace AlveTo.Connector.Tests
                 using var resumed = PlayAndDrop(server, reconnectListener, client);
                 ScriptedGameServer.Send(resumed, HeaderConstants.Gps, (byte)GpsTypes.Reject, BitConverter.GetBytes(5u));
                 ReadChat(client, "Reconnect rejected. Reason 5");
-                Assert.Null(TestClient.Read(client, W3GsTypes.ChatFromHost));
+                // "Connected . . ." may still follow, as the new socket's reader starts before it is
+                // sent; no new attempt may.
+                for (var extra = TestClient.Read(client, W3GsTypes.ChatFromHost); extra != null; extra = TestClient.Read(client, W3GsTypes.ChatFromHost))
+                {
+                    var chat = new W3gsChatFromHost();
+                    chat.Parse(extra.Paylaod);
+                    Assert.DoesNotContain("Try reconnect", chat.Message);
+                }
                 Assert.True(SpinWait.SpinUntil(() => connector.GetConnections().Length == 0, 5000), "connection not removed after reject");
                 while (resumed.ReadPacket() != null)
                 {

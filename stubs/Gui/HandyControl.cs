@@ -60,11 +60,6 @@ namespace HandyControl.Themes
 
         public class SystemTheme
         {
-            public SystemTheme(ApplicationTheme currentTheme)
-            {
-                CurrentTheme = currentTheme;
-            }
-
             public ApplicationTheme CurrentTheme { get; set; }
         }
     }

@@ -45,9 +45,9 @@ namespace AlveTo.Gui.Services.Updater
             result.AppendDeleteFolderBatCommand(TempPath);
             string uninstallBatPath = Path.Combine(App.Current.UpdaterService.TempPath, ProductId + "-uninstall.bat");
             File.WriteAllText(uninstallBatPath, result.ToString(), Encoding.GetEncoding(866));
-            using var result2 = Utils.RunProcess("cmd", new string[] { "/C", uninstallBatPath }, result.IsAnyFileLocked || result.IsAnyFileElevationRequired);
-            result2.WaitForExit();
-            if (result2.ExitCode == 0)
+            using var process = Utils.RunProcess("cmd", new string[] { "/C", uninstallBatPath }, result.IsAnyFileLocked || result.IsAnyFileElevationRequired);
+            process.WaitForExit();
+            if (process.ExitCode == 0)
             {
                 State = UpdaterProductState.None;
                 return true;

@@ -24,17 +24,17 @@ namespace AlveTo.Gui.Services
                     continue;
 
                 bool validConditions = true;
-                foreach (var CustomSlotsSimpleConditionModel in preset.Conditions)
+                foreach (var conditionModel in preset.Conditions)
                 {
                     // Each saved condition is rebuilt as a SimpleConditionOperation and evaluated
                     // against the parent resolver; the first failure skips the preset.
-                    var conditionVariableResolver = new ConditionResolver.SimpleConditionOperation();
+                    var conditionOperation = new ConditionResolver.SimpleConditionOperation();
                     {
-                        conditionVariableResolver.Operation = CustomSlotsSimpleConditionModel.Operation;
-                        conditionVariableResolver.Value = CustomSlotsSimpleConditionModel.Value;
-                        conditionVariableResolver.VariableName = CustomSlotsSimpleConditionModel.VariableName;
+                        conditionOperation.Operation = conditionModel.Operation;
+                        conditionOperation.Value = conditionModel.Value;
+                        conditionOperation.VariableName = conditionModel.VariableName;
                     };
-                    if (!conditionVariableResolver.Elevation(0, parentVariablesResolver))
+                    if (!conditionOperation.Elevation(0, parentVariablesResolver))
                     { validConditions = false; break; }
                 }
                 if (validConditions)
@@ -273,7 +273,7 @@ namespace AlveTo.Gui.Services
                 // PLAYER_ID is always "1" whatever playerId is passed, and shadows a stored
                 // PLAYER_ID key.
                 if (variableName == "PLAYER_ID")
-                    return ((int)1).ToString();
+                    return 1.ToString();
 
                 string result;
                 if (_variables.TryGetValue(variableName, out result))

@@ -41,7 +41,7 @@ namespace AlveTo.Gui.ViewModels.CustomSlots
             Prefix = "";
 
             CreateVariableCommand = new ActionDelegateCommand(CreateVariableAction);
-            DeleteVariableCommand = new ActionDelegateCommand<ConditionVariable>(CreateVariableAction);
+            DeleteVariableCommand = new ActionDelegateCommand<ConditionVariable>(DeleteVariableAction);
 
             // Keeps the count shown in Description in step with additions and removals.
             ConditionVariables.CollectionChanged += (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args) =>
@@ -83,7 +83,7 @@ namespace AlveTo.Gui.ViewModels.CustomSlots
             ConditionVariables.Add(new ConditionVariable());
         }
 
-        private void CreateVariableAction(ConditionVariable variable)
+        private void DeleteVariableAction(ConditionVariable variable)
         {
             ConditionVariables.Remove(variable);
         }

@@ -182,8 +182,8 @@ namespace AlveTo.Gui.ViewModels.CustomSlots {
             CoreVariables.Add(new CoreVariable("", ""));
         }
 
-        private void DeleteCoreVariable(CoreVariable keyValuePair) {
-            CoreVariables.Remove(keyValuePair);
+        private void DeleteCoreVariable(CoreVariable variable) {
+            CoreVariables.Remove(variable);
         }
 
         /// <summary>
@@ -192,8 +192,8 @@ namespace AlveTo.Gui.ViewModels.CustomSlots {
         /// </summary>
         private void SaveVariables() {
             App.Current.SettingsService.VariableDebuggerCoreVariables = new Dictionary<string, string>();
-            foreach (var variableSource in CoreVariables) {
-                App.Current.SettingsService.VariableDebuggerCoreVariables[variableSource.Name] = variableSource.Value;
+            foreach (var variable in CoreVariables) {
+                App.Current.SettingsService.VariableDebuggerCoreVariables[variable.Name] = variable.Value;
             }
 
             App.Current.UpdateSettings();

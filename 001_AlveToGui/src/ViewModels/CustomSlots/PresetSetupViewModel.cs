@@ -238,8 +238,8 @@ namespace AlveTo.Gui.ViewModels.CustomSlots {
             Conditions.Remove(condition);
         }
 
-        private void DeleteSourceAction(VariableSourceViewModel condition) {
-            CustomSources.Remove(condition);
+        private void DeleteSourceAction(VariableSourceViewModel source) {
+            CustomSources.Remove(source);
         }
 
         /// <summary>

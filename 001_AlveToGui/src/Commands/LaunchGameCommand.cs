@@ -36,11 +36,11 @@ namespace AlveTo.Gui.Commands {
         /// parameter means the configured default version.
         /// </summary>
         public override bool CanExecute(object parameter) {
-            var generalConfiguration = App.Current.SettingsService.GameLauncherConfiguration;
+            var launcherConfiguration = App.Current.SettingsService.GameLauncherConfiguration;
             // Any lookup failure, such as an unknown version key, disables the command instead of
             // throwing.
             try {
-                var version = parameter == null ? App.Current.GameLauncherService.Versions[generalConfiguration.DefaultVersion] : App.Current.GameLauncherService.Versions[parameter.ToString()];
+                var version = parameter == null ? App.Current.GameLauncherService.Versions[launcherConfiguration.DefaultVersion] : App.Current.GameLauncherService.Versions[parameter.ToString()];
                 return App.Current.GameLauncherService.LaunchedVersion == null && !version.Custom && base.CanExecute(parameter);
             }
             catch(Exception) {
@@ -49,9 +49,9 @@ namespace AlveTo.Gui.Commands {
         }
 
         public override Task ExecuteAsync(object parameter) {
-            var generalConfiguration = App.Current.SettingsService.GameLauncherConfiguration;
+            var launcherConfiguration = App.Current.SettingsService.GameLauncherConfiguration;
             // An unknown version key throws here, before any task is started.
-            var launchTask = App.Current.LaunchGame((parameter == null) ? App.Current.GameLauncherService.Versions[generalConfiguration.DefaultVersion] : App.Current.GameLauncherService.Versions[parameter.ToString()]);
+            var launchTask = App.Current.LaunchGame((parameter == null) ? App.Current.GameLauncherService.Versions[launcherConfiguration.DefaultVersion] : App.Current.GameLauncherService.Versions[parameter.ToString()]);
 
             // Only faulted launches are reported. Success and cancellation show nothing.
             launchTask.ContinueWith(t => {

@@ -30,11 +30,11 @@ namespace AlveTo.Gui.ViewModels.Lists
         /// Returns the shared wrapper instance from ThemeList, so a selector bound to that list
         /// matches it by reference; null for a theme that is not listed.
         /// </summary>
-        public static ApplicationThemeTextWrapper GetTheme(ApplicationTheme language)
+        public static ApplicationThemeTextWrapper GetTheme(ApplicationTheme theme)
         {
             foreach (var wrap in ThemeList)
             {
-                if (wrap.Value == language)
+                if (wrap.Value == theme)
                 {
                     return wrap;
                 }

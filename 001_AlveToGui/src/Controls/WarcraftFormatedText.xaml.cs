@@ -49,35 +49,35 @@ namespace AlveTo.Gui.Controls {
 
             Span currentColor = null;
             while (text.Length > 0) {
-                var firstTagPos = GetFirstTagPosition(text);
+                var firstTag = GetFirstTag(text);
                 // Text goes into the open coloured span if there is one, otherwise straight into
                 // this span.
                 var inlinesToAdd = currentColor != null ? currentColor.Inlines : Inlines;
-                if(firstTagPos == null) {
+                if(firstTag == null) {
                     inlinesToAdd.Add(text);
                     break;
                 }
                 // IndexOf finds the same occurrence the regex matched, because that match is the
                 // earliest tag.
-                var beforeTag = text.Substring(0, text.IndexOf(firstTagPos, StringComparison.Ordinal));
-                text = text.Substring(beforeTag.Length + firstTagPos.Length);
+                var beforeTag = text.Substring(0, text.IndexOf(firstTag, StringComparison.Ordinal));
+                text = text.Substring(beforeTag.Length + firstTag.Length);
                 if(beforeTag.Length > 0) {
                     inlinesToAdd.Add(beforeTag);
                 }
                 // A |n inside a colour goes into the coloured span, so the colour carries on after
                 // the break.
-                if(firstTagPos == "|n") {
+                if(firstTag == "|n") {
                     inlinesToAdd.Add(new LineBreak());
                     continue;
                 }
                 // A |r with no open colour falls through all branches and is dropped.
-                if(firstTagPos == "|r" && currentColor != null) {
+                if(firstTag == "|r" && currentColor != null) {
                     Inlines.Add(currentColor);
                     currentColor = null;
                     continue;
                 }
                 // A new colour tag closes any open span first, so colours never nest.
-                if(firstTagPos.ToLower().StartsWith("|c")) {
+                if(firstTag.ToLower().StartsWith("|c")) {
                     if(currentColor != null) {
                         Inlines.Add(currentColor);
                     }
@@ -85,7 +85,7 @@ namespace AlveTo.Gui.Controls {
                     // Substring(4) skips "|c" and the first two hex digits, so "|cFFFF0000"
                     // becomes "#FF0000".
                     currentColor = new Span {
-                        Foreground = (Brush)brushConverter.ConvertFrom("#" + firstTagPos.Substring(4))
+                        Foreground = (Brush)brushConverter.ConvertFrom("#" + firstTag.Substring(4))
                     };
                 }
             }
@@ -96,9 +96,9 @@ namespace AlveTo.Gui.Controls {
         }
 
         /// <summary>
-        /// Returns the matched tag text, not its position, or null when there is no tag.
+        /// Returns the matched tag text, or null when there is no tag.
         /// </summary>
-        private string GetFirstTagPosition(string str) {
+        private string GetFirstTag(string str) {
             var regex = new Regex(
                 "(\\|r)|(\\|n)|(\\|c[0-9A-F]{8})"
                 , RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);

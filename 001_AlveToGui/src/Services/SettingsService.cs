@@ -119,7 +119,7 @@ namespace AlveTo.Gui.Services
 
         public WarcraftSettings GetLaunchSettings(string version)
         {
-            var res = new UjApiSettings()
+            return new UjApiSettings()
             {
                 LuaDevMode = GameLauncherConfiguration.DevMode,
                 OpenGlMode = GameLauncherConfiguration.OpenGlMode,
@@ -130,8 +130,6 @@ namespace AlveTo.Gui.Services
                 WindowMode = GameLauncherConfiguration.WindowMode,
                 WarcraftPath = GameLauncherConfiguration.VersionsConfig[version].Path
             };
-
-            return res;
         }
 
         internal IWebProxy GetWebProxy()
@@ -139,7 +137,7 @@ namespace AlveTo.Gui.Services
             if (!GeneralConfigurationModel.SocksEnabled || !GeneralConfigurationModel.HttpViaSocks)
                 return null;
 
-            var proxy = new WebProxy($"socks5://{GeneralConfigurationModel.SocksHost}:{(int)GeneralConfigurationModel.SocksPort}");
+            var proxy = new WebProxy($"socks5://{GeneralConfigurationModel.SocksHost}:{GeneralConfigurationModel.SocksPort}");
             if (string.IsNullOrEmpty(GeneralConfigurationModel.SocksUsername) || string.IsNullOrEmpty(GeneralConfigurationModel.SocksPassword))
                 return proxy;
 

@@ -36,7 +36,7 @@ namespace Launcher
         public static DebugLog Logger { get; private set; }
 
         #region variables
-        AssemblyName m_ProcessPath;
+        AssemblyName m_AssemblyName;
         private static GitHubAPI.ReleaseData gitReleaseData;
         private bool m_IsStartup = true;
 
@@ -499,7 +499,7 @@ namespace Launcher
 
             int needsUpdate = 0;
             gitReleaseData = new GitHubAPI.ReleaseData("https://github.com", "ValvaZo", "UjAPI");
-            if (gitReleaseData.FileVersion > m_ProcessPath.Version)
+            if (gitReleaseData.FileVersion > m_AssemblyName.Version)
                 needsUpdate = 1;
 
             if (needsUpdate <= 0)
@@ -559,11 +559,11 @@ namespace Launcher
         private void MainMenu_Load(object sender, EventArgs e)
         {
             // Load once (Mono raises it again when the window is made anew, e.g. hidden to the tray)
-            if (m_ProcessPath != null)
+            if (m_AssemblyName != null)
                 return;
             //Don't duplicate our process
-            m_ProcessPath = Assembly.GetExecutingAssembly().GetName();
-            Process[] processes = Process.GetProcessesByName(m_ProcessPath.Name);
+            m_AssemblyName = Assembly.GetExecutingAssembly().GetName();
+            Process[] processes = Process.GetProcessesByName(m_AssemblyName.Name);
             Process currentProcess = Process.GetCurrentProcess();
 
             bool isOpen = false;
@@ -601,7 +601,7 @@ namespace Launcher
             if (ProcessAPI.IsAdministrator())
                 Process.EnterDebugMode();
 
-            LVersion.Text += m_ProcessPath.Version.ToString(4);
+            LVersion.Text += m_AssemblyName.Version.ToString(4);
             // Close if another UJAPI process already exists
             if (isOpen)
             {

@@ -130,8 +130,8 @@ namespace Launcher
                     case "WARCRAFT":
                         {
                             m_Settings.Command = btn_ptr_data.ToString();
-                            WarcraftSettings mainMenu = new WarcraftSettings(in m_Settings);
-                            mainMenu.ShowDialog();
+                            WarcraftSettings warcraftSettings = new WarcraftSettings(in m_Settings);
+                            warcraftSettings.ShowDialog();
                             m_Settings.RefreshWC3Section();
                             m_Settings.RefreshLuaSettings();
                             break;
@@ -139,8 +139,8 @@ namespace Launcher
                     case "WORLD_EDITOR":
                         {
                             m_Settings.Command = btn_ptr_data.ToString();
-                            LauncherSettingsTemplate leMainMenu = new LauncherSettingsTemplate(in m_Settings);
-                            leMainMenu.ShowDialog();
+                            LauncherSettingsTemplate editorSettings = new LauncherSettingsTemplate(in m_Settings);
+                            editorSettings.ShowDialog();
                             m_Settings.RefreshWESection();
                             break;
                         }

@@ -735,10 +735,10 @@ namespace Launcher
 
     static class DictionaryEx
     {
-        public static T Get<T>(this Dictionary<string, object> test, string key)
+        public static T Get<T>(this Dictionary<string, object> dictionary, string key)
         {
             object result = null;
-            if(test.TryGetValue(key, out result))
+            if(dictionary.TryGetValue(key, out result))
                 return (T)result;
 
             return default(T);

@@ -146,19 +146,19 @@ namespace Launcher.Tests
         [Fact]
         public void ReleaseDataReadsTheNewestReleaseFromTheServer()
         {
-            var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            port.Start();
-            int number = ((System.Net.IPEndPoint)port.LocalEndpoint).Port;
-            port.Stop();
-            var server = ReleaseServer.Server.Start(number, "1.3", "Fixes\tthe launcher", Path.Combine(Bin, "Game.exe"));
-            Environment.SetEnvironmentVariable("UJAPI_RELEASE_SERVER", $"http://127.0.0.1:{number}");
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = ReleaseServer.Server.Start(port, "1.3", "Fixes\tthe launcher", Path.Combine(Bin, "Game.exe"));
+            Environment.SetEnvironmentVariable("UJAPI_RELEASE_SERVER", $"http://127.0.0.1:{port}");
             try
             {
                 Assert.True(GitHubAPI.CheckForInternetConnection(1000));
                 var release = new GitHubAPI.ReleaseData("https://github.com", "ValvaZo", "UjAPI");
                 Assert.Equal("1.3.0.0", release.FileVersion.ToString(4));
                 Assert.Equal("Fixes\tthe launcher", release.WhatsNew);
-                Assert.Equal($"http://127.0.0.1:{number}/download/UjAPI_Update.zip", release.DownloadUrl);
+                Assert.Equal($"http://127.0.0.1:{port}/download/UjAPI_Update.zip", release.DownloadUrl);
 
                 server.Stop();
                 Assert.False(GitHubAPI.CheckForInternetConnection(1000));

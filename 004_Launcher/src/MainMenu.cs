@@ -314,7 +314,7 @@ namespace Launcher
                 else
                     LaunchEditor(ref updSettings);
 
-            IsStartup = !IsStartup && IsStartup;
+            IsStartup = false;
         }
 
         private void OnReadPipe()
@@ -505,7 +505,6 @@ namespace Launcher
             if (needsUpdate <= 0)
                 return;
 
-            string latest = gitReleaseData.FileVersion.ToString(4);
             string changeLog = gitReleaseData.WhatsNew.Replace("\t", string.Empty);
 
             UpdateCheckerForm updateCheckerForm = new UpdateCheckerForm();
@@ -585,7 +584,7 @@ namespace Launcher
                     info.Arguments += $" \"{Regex.Replace(Regex.Replace(arg, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1")}\"";
                 try
                 {
-                    Process newInstance = Process.Start(info);
+                    Process.Start(info);
                 }
                 catch (Win32Exception) { }                
                 Close();

@@ -36,7 +36,7 @@ namespace Launcher
         public static DebugLog Logger { get; private set; }
 
         #region variables
-        AssemblyName m_ProcessPath;
+        AssemblyName m_AssemblyName;
         private static GitHubAPI.ReleaseData gitReleaseData;
         private bool m_IsStartup = true;
 
@@ -130,8 +130,8 @@ namespace Launcher
                     case "WARCRAFT":
                         {
                             m_Settings.Command = btn_ptr_data.ToString();
-                            WarcraftSettings mainMenu = new WarcraftSettings(in m_Settings);
-                            mainMenu.ShowDialog();
+                            WarcraftSettings warcraftSettings = new WarcraftSettings(in m_Settings);
+                            warcraftSettings.ShowDialog();
                             m_Settings.RefreshWC3Section();
                             m_Settings.RefreshLuaSettings();
                             break;
@@ -139,8 +139,8 @@ namespace Launcher
                     case "WORLD_EDITOR":
                         {
                             m_Settings.Command = btn_ptr_data.ToString();
-                            LauncherSettingsTemplate leMainMenu = new LauncherSettingsTemplate(in m_Settings);
-                            leMainMenu.ShowDialog();
+                            LauncherSettingsTemplate editorSettings = new LauncherSettingsTemplate(in m_Settings);
+                            editorSettings.ShowDialog();
                             m_Settings.RefreshWESection();
                             break;
                         }
@@ -314,7 +314,7 @@ namespace Launcher
                 else
                     LaunchEditor(ref updSettings);
 
-            IsStartup = !IsStartup && IsStartup;
+            IsStartup = false;
         }
 
         private void OnReadPipe()
@@ -499,13 +499,12 @@ namespace Launcher
 
             int needsUpdate = 0;
             gitReleaseData = new GitHubAPI.ReleaseData("https://github.com", "ValvaZo", "UjAPI");
-            if (gitReleaseData.FileVersion > m_ProcessPath.Version)
+            if (gitReleaseData.FileVersion > m_AssemblyName.Version)
                 needsUpdate = 1;
 
             if (needsUpdate <= 0)
                 return;
 
-            string latest = gitReleaseData.FileVersion.ToString(4);
             string changeLog = gitReleaseData.WhatsNew.Replace("\t", string.Empty);
 
             UpdateCheckerForm updateCheckerForm = new UpdateCheckerForm();
@@ -559,11 +558,11 @@ namespace Launcher
         private void MainMenu_Load(object sender, EventArgs e)
         {
             // Load once (Mono raises it again when the window is made anew, e.g. hidden to the tray)
-            if (m_ProcessPath != null)
+            if (m_AssemblyName != null)
                 return;
             //Don't duplicate our process
-            m_ProcessPath = Assembly.GetExecutingAssembly().GetName();
-            Process[] processes = Process.GetProcessesByName(m_ProcessPath.Name);
+            m_AssemblyName = Assembly.GetExecutingAssembly().GetName();
+            Process[] processes = Process.GetProcessesByName(m_AssemblyName.Name);
             Process currentProcess = Process.GetCurrentProcess();
 
             bool isOpen = false;
@@ -585,7 +584,7 @@ namespace Launcher
                     info.Arguments += $" \"{Regex.Replace(Regex.Replace(arg, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1")}\"";
                 try
                 {
-                    Process newInstance = Process.Start(info);
+                    Process.Start(info);
                 }
                 catch (Win32Exception) { }                
                 Close();
@@ -601,7 +600,7 @@ namespace Launcher
             if (ProcessAPI.IsAdministrator())
                 Process.EnterDebugMode();
 
-            LVersion.Text += m_ProcessPath.Version.ToString(4);
+            LVersion.Text += m_AssemblyName.Version.ToString(4);
             // Close if another UJAPI process already exists
             if (isOpen)
             {
@@ -735,10 +734,10 @@ namespace Launcher
 
     static class DictionaryEx
     {
-        public static T Get<T>(this Dictionary<string, object> test, string key)
+        public static T Get<T>(this Dictionary<string, object> dictionary, string key)
         {
             object result = null;
-            if(test.TryGetValue(key, out result))
+            if(dictionary.TryGetValue(key, out result))
                 return (T)result;
 
             return default(T);

@@ -83,7 +83,7 @@ namespace AlveTo.GameLauncher.Tests
             Assert.Contains("FastMenu=1", ini);
             Assert.False(File.Exists(Path.Combine(folder, "platformplugin.ini")));
 
-            var again = await Assert.ThrowsAsync<GameAlreadyStartedException>(() => Launch(GameLauncher.AvailableVersions["1.26 a"], settings));
+            await Assert.ThrowsAsync<GameAlreadyStartedException>(() => Launch(GameLauncher.AvailableVersions["1.26 a"], settings));
 
             File.WriteAllText(Path.Combine(folder, "stop"), "");
             await _shutdown.Task.WaitAsync(Timeout);

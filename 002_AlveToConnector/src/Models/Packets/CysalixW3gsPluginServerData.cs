@@ -30,7 +30,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.W3Gs, 0x4C, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.CysalixPluginData, Assembly());
         }
     }
 }

@@ -40,7 +40,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.Gps, 1, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.Init, Assembly());
         }
     }
 }

@@ -63,7 +63,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.Gps, 10, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.Gps, (byte)GpsTypes.SyroNiaInit, Assembly());
         }
     }
 }

@@ -67,7 +67,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.W3Gs, 0x0F, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.ChatFromHost, Assembly());
         }
     }
 }

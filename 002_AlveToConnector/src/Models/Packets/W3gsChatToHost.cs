@@ -95,7 +95,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.W3Gs, 0x28, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.ChatToHost, Assembly());
         }
     }
 }

@@ -108,7 +108,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.W3Gs, 0x30, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.GameInfo, Assembly());
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace AlveTo.Connector.Models.Packets
 
         public WarcraftIIIPacket ToPacket()
         {
-            return new WarcraftIIIPacket(HeaderConstants.W3Gs, 0x08, Assembly());
+            return new WarcraftIIIPacket(HeaderConstants.W3Gs, (byte)W3GsTypes.GameLoadedOthers, Assembly());
         }
     }
 }

@@ -103,10 +103,10 @@ namespace AlveTo.Connector.Services
                 }
                 // Handlers are sorted by descending order value, so the handler with the highest
                 // OrderFromLocal runs first. For example, orders 10, 5 and 1 run as 10, 5, 1. The
-                // comparer subtracts the two casts, so it relies on the order values staying small
+                // comparer subtracts the two orders, so it relies on the order values staying small
                 // enough that the difference cannot overflow an int.
-                featureCollections.SortedPacketHandlersFromLocal.Sort((a, b) => (int)b.OrderFromLocal - (int)a.OrderFromLocal);
-                featureCollections.SortedPacketHandlersFromRemote.Sort((a, b) => (int)b.OrderFromRemote - (int)a.OrderFromRemote);
+                featureCollections.SortedPacketHandlersFromLocal.Sort((a, b) => b.OrderFromLocal - a.OrderFromLocal);
+                featureCollections.SortedPacketHandlersFromRemote.Sort((a, b) => b.OrderFromRemote - a.OrderFromRemote);
 
                 featureCollections.SortedPrePacketHandlersFromLocal = new List<IPrePacketHandler>();
                 featureCollections.SortedPrePacketHandlersFromRemote = new List<IPrePacketHandler>();
@@ -118,8 +118,8 @@ namespace AlveTo.Connector.Services
                         featureCollections.SortedPrePacketHandlersFromRemote.Add((IPrePacketHandler)feature);
                     }
                 }
-                featureCollections.SortedPrePacketHandlersFromLocal.Sort((a, b) => (int)b.OrderFromPreLocal - (int)a.OrderFromPreLocal);
-                featureCollections.SortedPrePacketHandlersFromRemote.Sort((a, b) => (int)b.OrderFromPreRemote - (int)a.OrderFromPreRemote);
+                featureCollections.SortedPrePacketHandlersFromLocal.Sort((a, b) => b.OrderFromPreLocal - a.OrderFromPreLocal);
+                featureCollections.SortedPrePacketHandlersFromRemote.Sort((a, b) => b.OrderFromPreRemote - a.OrderFromPreRemote);
 
                 featureCollections.SortedDisconnectHooks = new List<IDisconnectHook>();
                 foreach (var feature in value)

@@ -107,7 +107,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                 ConditionResolver.ICondition variable = null;
                 // Only type 1 is understood; entries of other types, or ones whose parse throws,
                 // are read past and left out.
-                if (conditionType == 1)
+                if (conditionType == (byte)ConditionResolver.ConditionType.Enum)
                 {
                     try { 
                         variable = new ConditionResolver.EnumCondition();

@@ -138,29 +138,29 @@ namespace AlveTo.Connector.Features
 
                 switch (flags)
                 {
-                    case 0x10:
+                    case W3gsChatFromHost.LobbyMessage:
                         chatType = "Lobby";
                         break;
 
-                    case 0x20:
+                    case W3gsChatFromHost.GameMessage:
                         {
                             byte chatMessageType = chatCannel.ExtraFlags[0];
                             switch (chatMessageType)
                             {
-                                case 0x00:
+                                case W3gsChatFromHost.All:
                                     chatType = "All";
                                     break;
 
-                                case 0x01:
+                                case W3gsChatFromHost.Allies:
                                     chatType = "Allies";
                                     break;
 
                                 // Ids outside 0 to 3 are also shown as private, the same as 0x03.
-                                case 0x03:
+                                case W3gsChatFromHost.Private:
                                     chatType = "Private";
                                     break;
 
-                                case 0x02:
+                                case W3gsChatFromHost.Observers:
                                     chatType = "Observers";
                                     break;
 
@@ -304,7 +304,7 @@ namespace AlveTo.Connector.Features
 
                 _connectorProxyService.SendToLocalSocket(new W3gsChatFromHost
                 {
-                    Flag = 0x10,
+                    Flag = W3gsChatFromHost.LobbyMessage,
                     ExtraFlags = Array.Empty<byte>(),
                     FromPlayerId = PlayerId,
                     ToPlayerIds = new byte[] { PlayerId },
@@ -324,7 +324,7 @@ namespace AlveTo.Connector.Features
                 }
                 _connectorProxyService.SendToLocalSocket(new W3gsChatFromHost
                 {
-                    Flag = 0x20,
+                    Flag = W3gsChatFromHost.GameMessage,
                     ExtraFlags = new byte[]{0x03, 0x00, 0x00, 0x00},
                     FromPlayerId = PlayerId,
                     ToPlayerIds = new byte[] { PlayerId },

@@ -15,7 +15,6 @@ namespace AlveTo.Connector.Models
         CysalixSlotsBindVariables = 0x0D,
         CysalixSlotsInit = 0x0E,
         CysalixChangeNickname = 0x0F,
-        // Not named by the server code here; the next free code.
         CysalixSlotsUpdateTemplates = 0x10,
     }
 }

@@ -50,8 +50,7 @@ namespace AlveTo.Connector.Models
         IncomingAction2 = 0x48,
         ChatChannel = 0x59,
         CysalixPluginData = 0x4C,
-        // Sent by a Reforged client in its lobby. No code here names its value: taken as the code
-        // after ChatChannel, the packet ReforgedHelper answers it with.
+        // Sent by a Reforged client in its lobby.
         ReforgedLobbyState = 0x5A,
     }
 }

@@ -34,7 +34,7 @@ namespace AlveTo.Gui.Services
                         conditionOperation.Value = conditionModel.Value;
                         conditionOperation.VariableName = conditionModel.VariableName;
                     };
-                    if (!conditionOperation.Elevation(0, parentVariablesResolver))
+                    if (!conditionOperation.Evaluate(0, parentVariablesResolver))
                     { validConditions = false; break; }
                 }
                 if (validConditions)

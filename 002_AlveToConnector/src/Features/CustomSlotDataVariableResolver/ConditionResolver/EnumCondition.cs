@@ -50,7 +50,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
             {
                 foreach (var tuple in operationList)
                 {
-                    if (tuple.Item1.Elevation(playerId, resolver))
+                    if (tuple.Item1.Evaluate(playerId, resolver))
                     {
                         return tuple.Item2;
                     }

@@ -27,7 +27,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver.ConditionReso
         /// If this thread is already evaluating for the same player and resolver, the nested call
         /// returns false instead of recursing without end.
         /// </summary>
-        public bool Elevation(byte playerId, ISlotVariablesResolver resolver)
+        public bool Evaluate(byte playerId, ISlotVariablesResolver resolver)
         {
             var frameKey = new Tuple<byte, ISlotVariablesResolver>(playerId, resolver);
             // Re-entry for a pair already on this thread's stack yields false rather than a value.

@@ -64,8 +64,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     if (slot != null)
                     {
                         // The slot id is the index in the slot array, so it is zero-based.
-                        int playerSlotId = Array.IndexOf(this.connectorProxyService.LobbyState.Slots, slot);
-                        return playerSlotId.ToString();
+                        return Array.IndexOf(this.connectorProxyService.LobbyState.Slots, slot).ToString();
                     }
                     break;
 
@@ -73,8 +72,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     var slotDownload = this.connectorProxyService.LobbyState.GetSlotFromPlayerId(playerId);
                     if (slotDownload != null)
                     {
-                        byte downloadState = slotDownload.DownloadStatus;
-                        return downloadState.ToString();
+                        return slotDownload.DownloadStatus.ToString();
                     }
                     break;
 
@@ -82,8 +80,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     var slotRace = this.connectorProxyService.LobbyState.GetSlotFromPlayerId(playerId);
                     if (slotRace != null)
                     {
-                        byte playerRace = slotRace.Race;
-                        return playerRace.ToString();
+                        return slotRace.Race.ToString();
                     }
                     break;
 
@@ -91,8 +88,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     var slotTeam = this.connectorProxyService.LobbyState.GetSlotFromPlayerId(playerId);
                     if (slotTeam != null)
                     {
-                        byte playerTeam = slotTeam.Team;
-                        return playerTeam.ToString();
+                        return slotTeam.Team.ToString();
                     }
                     break;
 
@@ -100,8 +96,7 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     var slotHandicap = this.connectorProxyService.LobbyState.GetSlotFromPlayerId(playerId);
                     if (slotHandicap != null)
                     {
-                        byte playerHandicap = slotHandicap.Handicap;
-                        return playerHandicap.ToString();
+                        return slotHandicap.Handicap.ToString();
                     }
                     break;
 
@@ -109,15 +104,13 @@ namespace AlveTo.Connector.Features.CustomSlotDataVariableResolver
                     var slotColour = this.connectorProxyService.LobbyState.GetSlotFromPlayerId(playerId);
                     if (slotColour != null)
                     {
-                        byte playerColour = slotColour.Colour;
-                        return playerColour.ToString();
+                        return slotColour.Colour.ToString();
                     }
                     break;
 
 
                 case "DATETIME":
-                    var now = DateTime.Now;
-                    return now.ToString("HH:mm:ss");
+                    return DateTime.Now.ToString("HH:mm:ss");
                 case "DISPLAYED_PLAYER_NAME":
                     string nicknamePrefix = ResolveVariable(playerId, "CORE_NICKNAME_PREFIX");
                     // A prefix longer than 10 characters is returned alone, without the name

@@ -289,7 +289,6 @@ namespace AlveTo.Connector.Models
             public static void Parse(MdnsLanData instance, byte[] data)
             {
                 BinaryReader reader = new BinaryReader(new MemoryStream(data, true));
-                UTF8Encoding encoding = new UTF8Encoding();
                 instance.Unknown1 = reader.ReadUInt32();
                 List<byte> statString = new List<byte>();
                 byte b;

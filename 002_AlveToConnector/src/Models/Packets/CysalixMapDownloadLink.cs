@@ -28,7 +28,6 @@ namespace AlveTo.Connector.Models.Packets
         {
             var reader = new BinaryReader(new MemoryStream(data));
 
-            var enc = new UTF8Encoding();
             Url = reader.ReadNullTerminated();
             ExceptedSize = reader.ReadUInt32();
         }

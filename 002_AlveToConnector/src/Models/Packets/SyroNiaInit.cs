@@ -51,7 +51,6 @@ namespace AlveTo.Connector.Models.Packets
         {
             var reader = new BinaryReader(new MemoryStream(data));
 
-            var enc = new UTF8Encoding();
             JwtToken = reader.ReadNullTerminated();
             UserAgent = reader.ReadNullTerminated();
             ClientIdValue1 = reader.ReadNullTerminated();

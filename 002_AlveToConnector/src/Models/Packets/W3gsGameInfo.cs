@@ -78,8 +78,6 @@ namespace AlveTo.Connector.Models.Packets
         {
             var reader = new BinaryReader(new MemoryStream(data));
 
-            var enc = new UTF8Encoding();
-
             ProductId = reader.ReadBytes(4);
             Version = reader.ReadBytes(4);
             HostCounter = reader.ReadUInt32();

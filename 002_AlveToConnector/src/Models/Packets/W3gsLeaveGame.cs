@@ -18,7 +18,6 @@ namespace AlveTo.Connector.Models.Packets
         {
             var stream = new MemoryStream();
             var writer = new BinaryWriter(stream);
-            var enc = new UTF8Encoding();
             writer.Write(Reason);
             return stream.ToArray();
         }

@@ -25,7 +25,6 @@ namespace AlveTo.Connector.Models.Packets
         public void Parse(byte[] data)
         {
             BinaryReader stream = new BinaryReader(new MemoryStream(data));
-            System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
             PlayerJoinCounter = stream.ReadUInt32();
             PlayerId = stream.ReadByte();
             Nickname = StreamUtils.ReadNullTerminated(stream);

@@ -15,7 +15,6 @@ namespace AlveTo.Connector.Models.Packets
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
-            System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
             writer.Write(PlayerId);
             writer.Write(LeftCode);
             return stream.ToArray();
